@@ -1,0 +1,31 @@
+using System;
+using Dicom;
+using Dicom.Data;
+using Dicom.Data.Character;
+
+namespace TORVORO.OIS
+{
+    /// <summary>
+    /// Writes the SOP, study-date and descriptive header fields. Creation date and time come from
+    /// the current clock. The SOP instance UID must be the same one placed in the file meta info.
+    /// </summary>
+    public class WriteDescriptiveInfoDataHelper
+    {
+        public WriteDescriptiveInfoDataHelper(ref DcmDataset dcmDataset, DicomDataSetConfig dicomDataSetConfig, DicomUID m_SOPInstanceUID)
+        {
+            dcmDataset.AddElementWithValue(DicomTags.SpecificCharacterSet, dicomDataSetConfig.descriptiveInfoConfigData.SpecificCharacterSet);
+            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationDate, DateTime.Now.Date.ToString("yyyyMMdd"));
+            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationTime, DateTime.Now.ToString("HHmmss"));
+            dcmDataset.AddElementWithValue(DicomTags.SOPClassUID, DicomUID.RTBeamsTreatmentRecordStorage.UID);
+            dcmDataset.AddElementWithValue(DicomTags.SOPInstanceUID, m_SOPInstanceUID);
+            dcmDataset.AddElementWithValue(DicomTags.StudyDate, dicomDataSetConfig.descriptiveInfoConfigData.StudyDate);
+            dcmDataset.AddElementWithValue(DicomTags.StudyTime, dicomDataSetConfig.descriptiveInfoConfigData.StudyTime);
+            dcmDataset.AddElementWithValue(DicomTags.Modality, "RTRECORD");
+            dcmDataset.AddElementWithValue(DicomTags.Manufacturer, "OUR");
+            dcmDataset.AddElementWithValue(DicomTags.ReferringPhysiciansName, "");
+            dcmDataset.AddElementWithValue(DicomTags.SeriesDescription, dicomDataSetConfig.descriptiveInfoConfigData.SeriesDescription);
+            dcmDataset.AddElementWithValue(DicomTags.PhysiciansOfRecord, "");
+            dcmDataset.AddElementWithValue(DicomTags.ManufacturersModelName, dicomDataSetConfig.descriptiveInfoConfigData.ManufacturersModelName);
+        }
+    }
+}
