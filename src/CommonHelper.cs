@@ -41,10 +41,8 @@ namespace TORVORO.OIS
 
                 if (string.IsNullOrEmpty(_startdir))
                 {
-                    _startdir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-                    // Drops the leading "file:\" that GetDirectoryName leaves from the CodeBase
-                    // URI; without it the result is not a usable path.
-                    _startdir = _startdir.Substring(6);
+                    // The library's own folder, from the local path of its CodeBase URI.
+                    _startdir = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                 }
             }
             return _startdir;

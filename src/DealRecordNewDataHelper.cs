@@ -1,11 +1,7 @@
 using Dicom;
-using Dicom.Collections;
 using Dicom.Data;
 using TORVORO.Common;
 using TORVORO.Helper;
-using TORVORO.Model;
-using TORVORO.Model.Common;
-using TORVORO.Model.Planned;
 using System;
 using System.Collections.Generic;
 using System.Data;

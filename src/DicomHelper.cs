@@ -1,8 +1,6 @@
 using Dicom;
 using Dicom.Data;
-using Dicom.Imaging;
 using TORVORO.Helper;
-using TORVORO.Model;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -394,6 +392,14 @@ namespace TORVORO.OIS
                 DicomFileFormat dicomfileformat = new DicomFileFormat();
                 dicomfileformat.Load(path, null, DicomReadOptions.Default);
                 DcmDataset dataset = dicomfileformat.Dataset;
+
+                // Beam data validation, against the ranges of Config/RangeOfTreatmentParameters.xml
+                // or the classes' defaults when there is none.
+                LoadRangeOfTreatmentParam(CommonHelper.GetStartDirectory() + "\\Config\\RangeOfTreatmentParameters.xml");
+                if (!BeamDataValidationCheck(dataset, ref warningInfo))
+                {
+                    legal = false;
+                }
 
                 if (!dataset.Contains(DicomTags.RTPlanName))
                 {

@@ -14,7 +14,7 @@ namespace TORVORO.OIS
         /// <summary>
         /// 为保护机架
         /// </summary>
-        public GantryAngleTolerance GantryAngleTolerance { get; set; }
+        public GantryAngleTolerance GantryAngleTolerance { get; set; } = new GantryAngleTolerance();
 
         /// <summary>
         /// 为保护准直器

@@ -332,7 +332,9 @@ namespace TORVORO.OIS
             try
             {
                 DirectoryInfo directoryInfo = new DirectoryInfo(_ReceivePath);
-                foreach (FileInfo fileInfo in directoryInfo.GetFiles())
+                // The plan (named by its UID) is handled first: the summary record reads its
+                // fraction count from the plan's config.
+                foreach (FileInfo fileInfo in directoryInfo.GetFiles().OrderBy(x => x.Name != _PlanInstanceUID))
                 {
                     // Downloaded files arrive without an extension and are renamed to .dcm before
                     // loading. Only files present at this point are handled. The photo and RT
@@ -388,8 +390,7 @@ namespace TORVORO.OIS
                         {
                             _CurrentFraction = ((DcmValueElement<Int32>)dataset.GetSL(DicomTags.LastTreatedFraction)).GetValue();
                             // This reads ReferencedFractionNumber from the _DicomDataSetConfig
-                            // built by an RTPLAN file. It depends on the plan being handled before
-                            // the record in the folder listing.
+                            // built by the RTPLAN file handled first.
                             _TotalFraction = int.Parse(_DicomDataSetConfig.otherContentInfo.ReferencedFractionNumber);
                             _SummaryRecordFile = "." + strTempFile;
                         }

@@ -1,7 +1,6 @@
 using System.Linq;
 using TORVORO.Common;
 using Dicom.OUR;
-using TORVORO.Model;
 using Dicom.Data;
 using Dicom;
 

@@ -90,8 +90,10 @@ namespace TORVORO.OIS
                     // and only when the fraction group references this beam number.
                     ReadFractionElement(ref bm, dcmDataset, bm.BeamNumber, ref dicomDataSetConfig);
 
-                    // bm.ReferencedToleranceTableNumber is never set in this method, so the match
-                    // only succeeds if the new object already holds a value.
+                    if (row1.Dataset.Contains(DicomTags.ReferencedToleranceTableNumber))
+                    {
+                        bm.ReferencedToleranceTableNumber = row1.Dataset.GetElement(DicomTags.ReferencedToleranceTableNumber).GetValueString();
+                    }
                     GetToleranceTable(ref bm, dcmDataset, bm.ReferencedToleranceTableNumber, ref dicomDataSetConfig);
 
                     GeFameOrigin(ref bm, dcmDataset, row1.Dataset.GetElement(DicomTags.ReferencedPatientSetupNumber).GetValueString());

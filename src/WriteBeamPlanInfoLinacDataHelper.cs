@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Dicom;
 using Dicom.Data;
-using Dicom.Data.Character;
 using System.Data;
 using System.Xml.Serialization;
 

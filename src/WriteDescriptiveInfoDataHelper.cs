@@ -1,7 +1,6 @@
 using System;
 using Dicom;
 using Dicom.Data;
-using Dicom.Data.Character;
 
 namespace TORVORO.OIS
 {

@@ -3,8 +3,6 @@ using System.Linq;
 using Dicom;
 using System.IO;
 using Dicom.Data;
-using Dicom.Network;
-using Dicom.Data.Character;
 
 namespace TORVORO.OIS
 {

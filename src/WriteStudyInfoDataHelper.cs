@@ -1,7 +1,6 @@
 using System;
 using Dicom.Data;
 using Dicom;
-using Dicom.Data.Character;
 
 namespace TORVORO.OIS
 {

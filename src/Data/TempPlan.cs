@@ -20,7 +20,7 @@ namespace TORVORO.OIS.Data
         /// <summary>
         /// 当前治疗计划的射野集合
         /// </summary>
-        private List<TempBeam> beams { get; set; }
+        private List<TempBeam> beams { get; set; } = new List<TempBeam>();
         /// <summary>
         /// 该缓存数据属于哪次治疗计划
         /// </summary>
