@@ -787,7 +787,7 @@ namespace TORVORO.OIS
                 //更新Physics值
                 DataRow row = GetNowBeam(beam.BeamNumber, "Actual");
                 SetCellValueByColunmName(row, "Dosage", beam.CureDuration.ToString());
-                SetCellValueByColunmName(row, "Angle", beam.Angle.ToString());
+                SetCellValueByColunmName(row, "Angle", beam.Angle);
                 if (beam.CureDuration > 0 && beam.PlanDuration > 0)
                 {
                     // The percent is rounded to the nearest integer. For example, 90 of 120 gives

@@ -1,8 +1,13 @@
+using System;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using Dicom.Data;
+using TORVORO.Common;
 using TORVORO.OIS;
+using TORVORO.OIS.Data;
 using Xunit;
 
 namespace TORVORO.OIS.Tests
@@ -14,18 +19,96 @@ namespace TORVORO.OIS.Tests
     {
         private static OisManager Ois => OisManager.Instance;
 
-        private static DataTable Rows()
+        private static DataRow Row(string beamName, string type)
         {
-            return (DataTable)typeof(OisManager).GetField("_DtData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ois);
+            DataTable rows = (DataTable)typeof(OisManager).GetField("_DtData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ois);
+            return CommonHelper.GetBeamDataRow(beamName, type, rows);
+        }
+
+        private static void Open(bool partial = false, params string[] planReplacements)
+        {
+            TestStore.Create(partial, true, planReplacements);
+            Assert.Equal(0, Ois.OpenPatient());
+            Ois.DownLoadPlan();
+        }
+
+        private static void Deliver(string beamName, double cure, bool saveTempPlan = false)
+        {
+            Ois.SetTreatActualValue(new TempBeam { BeamNumber = beamName, CureDuration = cure, PlanDuration = 2, Angle = "30" }, saveTempPlan);
+        }
+
+        private static DcmDataset SentRecord()
+        {
+            string file = Directory.GetFiles(TestStore.SendDir).Single();
+            DicomFileFormat format = new DicomFileFormat();
+            format.Load(file);
+            Assert.Equal(Path.GetFileNameWithoutExtension(file), format.Dataset.GetString(DicomTags.SOPInstanceUID, ""));
+            return format.Dataset;
+        }
+
+        private static DcmDataset[] SessionBeams(DcmDataset record)
+        {
+            return record.GetSQ(DicomTags.TreatmentSessionBeamSequence).SequenceItems.Select(i => i.Dataset).ToArray();
+        }
+
+        private static ScheduledActivityRecord SentActivity(string store)
+        {
+            return XmlConvert.DeserializeObject<ScheduledActivityRecord>(File.ReadAllText(Path.Combine(store, "ScheduledActivityRecord.xml")));
+        }
+
+        private static string WaitForTempPlan(string text)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                string xml = File.Exists(TestStore.TempPlanXml) ? File.ReadAllText(TestStore.TempPlanXml) : "";
+                if (xml.Contains(text)) return xml;
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("TempPlan.xml never held " + text);
+        }
+
+        [Fact]
+        public void WholeSessionUploadsRecordAndReportsStatus()
+        {
+            string store = TestStore.Create();
+
+            Ois.OISInterFaceWorkFlow();
+
+            Assert.Equal("Cancelled", SentActivity(store).Plans.Plan.TreatmentStatus);
+            Assert.Equal("1.2.3.4.100.1", SentActivity(store).Plans.Plan.PlanInstanceUID);
+            string record = Directory.GetFiles(TestStore.SendDir).Single();
+            Assert.True(File.Exists(Path.Combine(store, Path.GetFileName(record))));
+            Assert.False(Ois._IsOpenedPatient);
+            Thread.Sleep(300);
+        }
+
+        [Fact]
+        public void OpenPatientReadsTheSchedule()
+        {
+            TestStore.Create(partial: true);
+
+            Assert.Equal(0, Ois.OpenPatient());
+
+            Assert.Equal("1.2.3.4.100.1", Ois._PlanInstanceUID);
+            Assert.True(Ois._CompletePartialSession);
+            Assert.Equal(42u, Ois._ScheduleAct.ScheduledActivitySer);
+            Assert.Equal("false", Ois._ScheduleAct.TrainingMode);
+            Assert.True(Ois._IsOpenedPatient);
+        }
+
+        [Fact]
+        public void OpenPatientWithAnEmptyAnswerGivesTwo()
+        {
+            TestStore.Create(withSchedule: false);
+
+            Assert.Equal(2, Ois.OpenPatient());
+            Assert.False(Ois._IsOpenedPatient);
         }
 
         [Fact]
         public void DownLoadPlanReadsPlanBeamsFractionsAndPhoto()
         {
-            TestStore.Create();
-            Assert.Equal(0, Ois.OpenPatient());
-
-            Ois.DownLoadPlan();
+            Open();
 
             Assert.Equal("PLAN-A", Ois._PlanName);
             Assert.Equal(10, Ois._TotalFraction);
@@ -33,11 +116,165 @@ namespace TORVORO.OIS.Tests
             Assert.Equal(new[] { "B1", "B2", "S1", "S2" }, Ois._BeamPlans.Select(b => b.BeamName));
             Assert.Equal(@"90\-180\270", Ois._BeamPlans[0].IsocenterPosition);
             Assert.True(File.Exists(Path.Combine(TestStore.ReceiveDir, "1.2.3.4.100.9.bmp")));
-            DataTable rows = Rows();
-            Assert.Equal(new[] { "Plan", "Actual", "Tolerance", "Unit", "Plan", "Actual", "Tolerance", "Unit" }, rows.Rows.Cast<DataRow>().Select(r => r["Type"].ToString()));
-            Assert.Equal("2", rows.Rows[0]["Dosage"]);
-            Assert.Equal("50", rows.Rows[0]["Angle"]);
-            Assert.Equal("0.8", rows.Rows[2]["Angle"]);
+            Assert.Equal(new object[] { "Plan", "1.25", "B1", "DYNAMIC", "2", "50" }, Row("B1", "Plan").ItemArray.Take(6));
+            Assert.Equal(new object[] { "Actual", "1.25", "B1", "DYNAMIC", "0", "10", "0%" }, Row("B1", "Actual").ItemArray.Take(7));
+            Assert.Equal("0.8", Row("B2", "Tolerance")["Angle"]);
+            Assert.Equal("Min", Row("B2", "Unit")["Dosage"]);
+            Assert.Null(Row("S1", "Plan"));
+        }
+
+        [Fact]
+        public void ToleranceOutsideTheLocalRangeTakesTheDefault()
+        {
+            Open(false, "(300a,0044) DS [0.8]", "(300a,0044) DS [3]");
+
+            Assert.Equal("0.5", Row("B1", "Tolerance")["Angle"]);
+        }
+
+        [Fact]
+        public void SetTreatActualValueFillsActualRowAndSavesOneEntryPerBeam()
+        {
+            Open();
+
+            Deliver("B1", 1.5, true);
+            WaitForTempPlan("<CureDuration>1.5</CureDuration>");
+            Deliver("B1", 2, true);
+            string xml = WaitForTempPlan("<CureDuration>2</CureDuration>");
+
+            Assert.Equal(new object[] { "2", "30", "100%" }, Row("B1", "Actual").ItemArray.Skip(4).Take(3));
+            TempPlan saved = XmlConvert.DeserializeObject<TempPlan>(xml);
+            Assert.Equal("1.2.3.4.100.1", saved.PlanInstanceUID);
+            Assert.Equal(4, saved.CurrentFraction);
+            Assert.Equal("B1", saved.Beams.Single().BeamNumber);
+        }
+
+        [Fact]
+        public void GenerateFileWritesTheDeliveredBeams()
+        {
+            Open();
+            Deliver("B1", 2);
+
+            Ois.GenerateFile();
+
+            DcmDataset record = SentRecord();
+            Assert.Equal("1.2.840.10008.5.1.4.1.1.481.4", record.GetString(DicomTags.SOPClassUID, ""));
+            DcmDataset beam = SessionBeams(record).Single();
+            Assert.Equal("B1", beam.GetString(DicomTags.BeamName, ""));
+            Assert.Equal("4", beam.GetString(DicomTags.CurrentFractionNumber, ""));
+            Assert.Equal("NORMAL", beam.GetString(DicomTags.TreatmentTerminationStatus, ""));
+            DcmDataset[] points = beam.GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems.Select(i => i.Dataset).ToArray();
+            Assert.Equal(new[] { "0", "2" }, points.Select(p => p.GetString(DicomTags.DeliveredMeterset, "")));
+            Assert.Equal("30", points[1].GetString(DicomTags.GantryAngle, ""));
+            Assert.True(points[1].Contains(DicomTags.TableTopVerticalPosition));
+        }
+
+        [Fact]
+        public void LaserPointerTablePositionsComeFromIsocentreLessFrameOrigin()
+        {
+            Open(false, "[DISTANCE_METER]", "[LASER_POINTER]");
+            Deliver("B1", 1);
+
+            Ois.GenerateFile();
+
+            DcmDataset point = SessionBeams(SentRecord())[0].GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems[1].Dataset;
+            Assert.Equal("-200", point.GetString(DicomTags.TableTopVerticalPosition, ""));
+            Assert.Equal("-240", point.GetString(DicomTags.TableTopLongitudinalPosition, ""));
+            Assert.Equal("-80", point.GetString(DicomTags.TableTopLateralPosition, ""));
+            Assert.Equal("MACHINE", SessionBeams(SentRecord())[0].GetString(DicomTags.TreatmentTerminationStatus, ""));
+        }
+
+        [Fact]
+        public void ClosePatientUploadsRecordsStatusAndClearsTheSession()
+        {
+            string store = TestStore.Create();
+            Assert.Equal(0, Ois.OpenPatient());
+            Ois.DownLoadPlan();
+            Deliver("B1", 2);
+            Deliver("B2", 1);
+            Ois.GenerateFile();
+            File.WriteAllText(TestStore.TempPlanXml, "<TempPlan />");
+
+            Assert.True(Ois.ClosePatient());
+
+            ScheduledActivityRecord sent = SentActivity(store);
+            Assert.Equal("Pt.Treated", sent.Plans.Plan.TreatmentStatus);
+            Assert.Equal(42u, sent.ScheduledActivitySer);
+            Assert.True(File.Exists(Path.Combine(store, Path.GetFileName(Directory.GetFiles(TestStore.SendDir).Single()))));
+            Assert.False(File.Exists(TestStore.TempPlanXml));
+            Assert.False(Ois._IsOpenedPatient);
+            Assert.Null(Ois._BeamPlans);
+        }
+
+        [Fact]
+        public void PartialTreatmentReplaysTheSavedBeamsAndCloses()
+        {
+            string store = TestStore.Create();
+            TempPlan saved = new TempPlan { PlanInstanceUID = "1.2.3.4.100.1", CurrentFraction = 4, ScheduledActivitySer = 42, TrainingMode = "false" };
+            saved.Beams.Add(new TempBeam { BeamNumber = "B1", CureDuration = 2, PlanDuration = 2, Angle = "50" });
+            File.WriteAllText(TestStore.TempPlanXml, XmlConvert.SerializeObject(saved));
+
+            Assert.True(Ois.ExistsTempPlanXml());
+            Assert.True(Ois.PartialTreatment());
+
+            Assert.Equal("Pt.Treated", SentActivity(store).Plans.Plan.TreatmentStatus);
+            DcmDataset beam = SessionBeams(SentRecord()).Single();
+            Assert.Equal("B1", beam.GetString(DicomTags.BeamName, ""));
+            Assert.Equal("50", beam.GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems[1].Dataset.GetString(DicomTags.GantryAngle, ""));
+            Assert.False(File.Exists(TestStore.TempPlanXml));
+        }
+
+        [Fact]
+        public void PartiallyTreatedPlanResumesFromTheLastRecord()
+        {
+            Open(partial: true);
+
+            Assert.True(File.Exists(Path.Combine(TestStore.ReceiveDir, "1.2.3.4.100.30.dcm")));
+            Assert.Equal(3, Ois._CurrentFraction);
+            Assert.Equal(new object[] { "2", "30", "100%" }, Row("B1", "Actual").ItemArray.Skip(4).Take(3));
+            Assert.Equal(new[] { "B2", "S1", "S2" }, Ois._BeamPlans.Select(b => b.BeamName));
+
+            Deliver("B2", 2);
+            Ois.GenerateFile();
+
+            DcmDataset record = SentRecord();
+            Assert.NotEqual("1.2.3.4.100.30", record.GetString(DicomTags.SOPInstanceUID, ""));
+            Assert.Equal(new[] { "B1", "B2" }, SessionBeams(record).Select(b => b.GetString(DicomTags.BeamName, "")));
+        }
+
+        [Fact]
+        public void CheckOISConnectAsksTheDicomPeer()
+        {
+            TestStore.Create();
+            Assert.True(Ois.CheckOISConnect());
+
+            Environment.SetEnvironmentVariable("OIS_STORE", Path.Combine(Path.GetTempPath(), "no-ois-here"));
+            Assert.False(Ois.CheckOISConnect());
+        }
+
+        [Fact]
+        public void GetIGSParamsTakesCbctAndKvSetupBeams()
+        {
+            Open();
+
+            IGSParams igs = Ois.GetIGSParams();
+
+            Assert.Equal("CBCT|KV-KV", igs.TYPE);
+            Assert.Equal(new[] { "90", "-180", "270" }, new[] { igs.ImagingX, igs.ImagingY, igs.ImagingZ });
+            Assert.Equal(new[] { "PID001", "1.2.3.4.100.1", "1.2.3.4.100.2", "1.2.3.4.100.4" }, new[] { igs.PatientID, igs.PlanID, igs.StudyID, igs.InstanceID });
+            Assert.Equal(new[] { "Head", "FF", "100", "10", "20", "5" }, new[] { igs.Site, igs.Scan, igs.kVp, igs.mA, igs.mS, igs.Hz });
+            Assert.Equal(new[] { "80", "25", "40", "2" }, new[] { igs.kVp_A, igs.mA_A, igs.mS_A, igs.Hz_A });
+            Assert.Equal(new[] { "80", "25", "40", "2" }, new[] { igs.kVp_B, igs.mA_B, igs.mS_B, igs.Hz_B });
+        }
+
+        [Fact]
+        public void GetIGSParamsWithTwoKvBeamsTakesGroupBFromTheSecond()
+        {
+            Open(false, "Type=\"CBCT\"", "Type=\"KV\"");
+
+            IGSParams igs = Ois.GetIGSParams();
+
+            Assert.Equal("KV-KV", igs.TYPE);
+            Assert.Equal(new[] { "100", "80" }, new[] { igs.kVp_A, igs.kVp_B });
         }
     }
 }

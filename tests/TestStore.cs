@@ -18,13 +18,13 @@ namespace TORVORO.OIS.Tests
         public static readonly string DataDir = Path.Combine(LibraryDir, "Data");
         public static string ReceiveDir => Path.Combine(LibraryDir, "receive");
         public static string SendDir => Path.Combine(LibraryDir, "send");
-        public static string TempPlanXml => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TempPlan.xml");
+        public static string TempPlanXml => AppDomain.CurrentDomain.BaseDirectory + "TempPlan.xml";
 
         /// <summary>
-        /// Makes a store holding the schedule, the plan, its summary record, the earlier record
-        /// and the photo, and resets the library's session.
+        /// Makes a store holding the schedule, the plan (with planReplacements applied to its
+        /// dump), its summary record, the earlier record and the photo, and resets the session.
         /// </summary>
-        public static string Create(bool partial = false, bool withSchedule = true)
+        public static string Create(bool partial = false, bool withSchedule = true, params string[] planReplacements)
         {
             string store = Path.Combine(Path.GetTempPath(), "ois-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(store);
@@ -37,7 +37,7 @@ namespace TORVORO.OIS.Tests
             }
             foreach (string name in new[] { "plan", "summary", "record", "photo" })
             {
-                Dicom(name, Path.Combine(store, name + ".dcm"));
+                Dicom(name, Path.Combine(store, name + ".dcm"), name == "plan" ? planReplacements : new string[0]);
             }
             foreach (string dir in new[] { ReceiveDir, SendDir })
             {
