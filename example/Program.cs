@@ -23,10 +23,6 @@ namespace TORVORO.OIS.Example
             string sendDir = CommonHelper.GetStartDirectory() + "/send";
             string store = Environment.GetEnvironmentVariable("OIS_STORE") ?? "./ois";
 
-            // The library expects its receive/ and send/ folders to be there.
-            Directory.CreateDirectory(CommonHelper.GetStartDirectory() + "/receive");
-            Directory.CreateDirectory(sendDir);
-
             if (!ois.CheckOISConnect())
             {
                 Console.WriteLine("The OIS does not answer.");
