@@ -90,6 +90,25 @@ namespace TORVORO.OIS.Tests
         }
 
         [Fact]
+        public void BeamValidationTakesItsRangesFromTheConfigFile()
+        {
+            string ranges = Path.Combine(TestStore.LibraryDir, "Config", "RangeOfTreatmentParameters.xml");
+            string warning = "", fault = "";
+            File.WriteAllText(ranges, "<TreatmentParamThresholdValue><GantryAngleMax>40</GantryAngleMax></TreatmentParamThresholdValue>");
+            try
+            {
+                Helper.DicomFileIntegrityCheck(Plan(), ref warning, ref fault);
+            }
+            finally
+            {
+                File.Delete(ranges);
+            }
+
+            Assert.Equal("Beam Name: B1; Cp Index: 1; Gantry Angle: 50.It shall be in (0~360).", Lines(warning)[0]);
+            Assert.Equal(40, QARangeOfTreatmentParameters.Instance.QAParamThresholdValue.GantryAngleMax);
+        }
+
+        [Fact]
         public void BeamValidationOfConformalBeamsChecksLeavesAndCollisions()
         {
             string warning = "", fault = "";
