@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using TORVORO.Common;
 using TORVORO.OIS.Data;
 
@@ -64,9 +63,6 @@ namespace TORVORO.OIS.Example
                     Angle = beam.Angle2.ToString()
                 }, true);
             }
-            // TempPlan.xml is written on a background task; let it finish before ClosePatient.
-            Thread.Sleep(200);
-
             ois.GenerateFile();
             string recordName = Path.GetFileName(Directory.GetFiles(sendDir).FirstOrDefault() ?? string.Empty);
             Console.WriteLine("Record written: send/" + recordName);

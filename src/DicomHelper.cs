@@ -315,13 +315,12 @@ namespace TORVORO.OIS
 
         public string GetTreatmentStatus(DataTable dataTable, List<BeamPlan> beamPlans)
         {
-            // Completed beams are left out of the expected total, while every Actual row in the
-            // table still adds its percent.
+            // Completed beams are left out of the expected total, and their Actual rows add nothing.
             beamPlans = beamPlans.Where(o => o.TreatmentDeliveryType == "TREATMENT" && !o.IsCompleted).ToList();
             int totalPercent = 0;
             foreach (DataRow row in dataTable.Rows)
             {
-                if (row["Type"].ToString() == "Actual")
+                if (row["Type"].ToString() == "Actual" && beamPlans.Exists(o => o.BeamName == row["BeamName"].ToString()))
                 {
                     string percent = row["Percent"].ToString();
                     // The last character, taken to be '%', is stripped. The rest is parsed as a
@@ -349,9 +348,7 @@ namespace TORVORO.OIS
                 if (row["Type"].ToString() == "Actual")
                 {
                     string percent = row["Percent"].ToString();
-                    // This Linac overload parses the text as an int, so a decimal percent such as
-                    // "50.5%" throws. It also counts completed beams in the expected total.
-                    totalPercent += int.Parse(percent.Substring(0, percent.Length - 1));
+                    totalPercent += Convert.ToInt32(double.Parse(percent.Substring(0, percent.Length - 1)));
                 }
             }
             string status;
@@ -814,9 +811,7 @@ namespace TORVORO.OIS
                     {
                         legal = false;
                         string deliveryTypeInfo = LanguageHelper.Instance.Text("TreatmentDeliveryType") + (string.IsNullOrWhiteSpace(treatmentDeliveryType) ? "null" : treatmentDeliveryType) + ".It shall be one of TREATMENT/SETUP.";
-                        // This assignment replaces warningInfo rather than appending to it, so
-                        // every message gathered before it is discarded.
-                        warningInfo = deliveryTypeInfo;
+                        warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? deliveryTypeInfo : "\n" + deliveryTypeInfo);
                     }
 
                     //箱头射线类型为Co60时，才做加载信息的检查
@@ -1064,10 +1059,9 @@ namespace TORVORO.OIS
                 float.TryParse(tableTopLongitudinalPosition, out tableTopLongitudinalPosition_value);
                 tableTopLongitudinalPosition_value /= 10;
 
-                // An out-of-range longitudinal position adds a warning line but leaves legal
-                // unchanged, unlike the vertical and lateral checks.
                 if (tableTopLongitudinalPosition_value < RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLongitudinalMin || tableTopLongitudinalPosition_value > RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLongitudinalMax)
                 {
+                    legal = false;
                     string TableTopLongitudinalPositionInfo = "Beam Name: " + beamName + "; Control Point Index: " + cpIndex + "; TableTopLongitudinalPosition: "
                        + tableTopLongitudinalPosition_value + ".The TableTopLongitudinalPosition shall be in (" + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLongitudinalMin + '~' + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLongitudinalMax + ").";
                     warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? TableTopLongitudinalPositionInfo : "\n" + TableTopLongitudinalPositionInfo);
@@ -1082,9 +1076,7 @@ namespace TORVORO.OIS
                 if (tableTopLateralPosition_value < RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMin || tableTopLateralPosition_value > RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMax)
                 {
                     legal = false;
-                    // The message prints the raw string without the division by 10, while the
-                    // comparison uses the scaled value.
-                    string TableTopLateralPositionInfo = "Beam Name: " + beamName + "; Control Point Index: " + cpIndex + "; TableTopLateralPosition: " + tableTopLateralPosition + ".The TableTopLateralPosition shall be in (" + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMin + '~' + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMax + ").";
+                    string TableTopLateralPositionInfo = "Beam Name: " + beamName + "; Control Point Index: " + cpIndex + "; TableTopLateralPosition: " + tableTopLateralPosition_value + ".The TableTopLateralPosition shall be in (" + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMin + '~' + RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.CouchLateralMax + ").";
                     warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? TableTopLateralPositionInfo : "\n" + TableTopLateralPositionInfo);
                 }
             }

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using System.Net.NetworkInformation;
 using System.IO;
 
@@ -167,12 +166,11 @@ namespace TORVORO.OIS
                     //Plan file integrity check
                     DicomFileIntegrityCheck(ref warningInfo, ref faultInfo);
 
+                    //GenerateFile
+                    SetTreatActualValue(new TempBeam(), true);
+                    GenerateFile();
                 }
             }
-
-            //GenerateFile
-            SetTreatActualValue(new TempBeam(), true);
-            GenerateFile();
 
             //connection Precondition
             if (CheckOISConnect())
@@ -480,7 +478,9 @@ namespace TORVORO.OIS
                     _TempPlan = XmlHelper.DeserializeObject<TempPlan>(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "TempPlan.xml"));
                     _PlanInstanceUID = _TempPlan.PlanInstanceUID;
                     _CompletePartialSession = _TempPlan.CompletePartialSession;
-                    _CurrentFraction = _TempPlan.CurrentFraction;
+                    // GetDicomData counts the fraction up from 0 as in a fresh session; completing a
+                    // partially treated plan keeps the saved fraction.
+                    _CurrentFraction = _CompletePartialSession ? _TempPlan.CurrentFraction : 0;
                     _IsOpenedPatient = true;
 
                     _ScheduleAct.Plans.Plan.PlanInstanceUID = _PlanInstanceUID;
@@ -798,8 +798,7 @@ namespace TORVORO.OIS
 
                 if (IsGenerateTempPlanXml)
                 {
-                    //异步处理
-                    _ =Task.Run(()=> GenerateTempPlanXml(beam));
+                    GenerateTempPlanXml(beam);
                 }
             }
             catch (Exception)
@@ -956,7 +955,7 @@ namespace TORVORO.OIS
         #region PrivateMethod
         /// <summary>
         /// TempPlan.xml需要保存的数据为八大协议
-        /// 在部分治疗计划的后续每一次计划传递实施时，需要执行新生成TempPlan.xml数据保存操作，采用是异步操作
+        /// 在部分治疗计划的后续每一次计划传递实施时，需要执行新生成TempPlan.xml数据保存操作
         /// 这里主要判断TempPlan.xml的实例model.Beams存储器中是否由重复beam实例数据，如果有则remove掉旧的，并加入到新的实体数据，兼保存到XML中去
         /// </summary>
         /// <param name="beam"></param>

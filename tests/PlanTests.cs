@@ -67,6 +67,13 @@ namespace TORVORO.OIS.Tests
 
             Assert.Equal("", fault);
             Assert.Equal(new[] { "The Dicom File Missing PatientsAddress(0010,1040)!", "The Dicom File Missing PatientsTelephoneNumbers(0010,2154)!", "The Dicom File Missing PatientComments(0010,4000)!" }, Lines(warning));
+
+            // With the demographics the plan passes, unless a couch position is out of range.
+            string[] demographics = { "(0010,0040) CS [M]", "(0010,0040) CS [M]\n(0010,1040) LO [Street 1]\n(0010,2154) SH [5550100]\n(0010,4000) LT [None]" };
+            warning = "";
+            Assert.True(Helper.DicomFileIntegrityCheck(Plan(demographics), ref warning, ref fault));
+            Assert.False(Helper.DicomFileIntegrityCheck(Plan(demographics.Concat(new[] { "(300a,011e) DS [50]", "(300a,011e) DS [50]\n(300a,0129) DS [2000]" }).ToArray()), ref warning, ref fault));
+            Assert.Equal("Beam Name: B1; Control Point Index: 1; TableTopLongitudinalPosition: 200.The TableTopLongitudinalPosition shall be in (-0.5~125).", warning.Trim());
         }
 
         [Fact]
@@ -80,13 +87,14 @@ namespace TORVORO.OIS.Tests
         }
 
         [Fact]
-        public void BeamValidationWarnsOnApprovalEnergyAndGantryAngle()
+        public void BeamValidationWarnsOnApprovalDeliveryTypeEnergyGantryAngleAndCouch()
         {
             string warning = "", fault = "";
 
-            Helper.DicomFileIntegrityCheck(Plan("[APPROVED]", "[UNAPPROVED]", "(300a,0114) DS [1.25]", "(300a,0114) DS [10]", "(300a,011e) DS [50]", "(300a,011e) DS [400]"), ref warning, ref fault);
+            Helper.DicomFileIntegrityCheck(Plan("[APPROVED]", "[UNAPPROVED]", "[TREATMENT]", "[OPEN_PORTFILM]", "(300a,0114) DS [1.25]", "(300a,0114) DS [10]", "(300a,011e) DS [50]", "(300a,011e) DS [400]\n(300a,012a) DS [-205]"), ref warning, ref fault);
 
-            Assert.Equal(new[] { "The plan is not APPROVED.", "NominalBeamEnergy: 10.It shall be 6 at most.", "Beam Name: B1; Cp Index: 1; Gantry Angle: 400.It shall be in (0~360).", "NominalBeamEnergy: 10.It shall be 6 at most." }, Lines(warning).Take(4));
+            string deliveryType = "TreatmentDeliveryType: OPEN_PORTFILM.It shall be one of TREATMENT/SETUP.";
+            Assert.Equal(new[] { "The plan is not APPROVED.", deliveryType, "NominalBeamEnergy: 10.It shall be 6 at most.", "Beam Name: B1; Cp Index: 1; Gantry Angle: 400.It shall be in (0~360).", "Beam Name: B1; Control Point Index: 1; TableTopLateralPosition: -20.5.The TableTopLateralPosition shall be in (-18~18).", deliveryType, "NominalBeamEnergy: 10.It shall be 6 at most." }, Lines(warning).Take(7));
         }
 
         [Fact]
@@ -160,8 +168,8 @@ namespace TORVORO.OIS.Tests
             Assert.Equal("Pt.Treated", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "99.4%"), beams));
             Assert.Equal("Completed", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "99.6%"), beams));
             Assert.Equal("Cancelled", Helper.GetTreatmentStatus(Actual("B1", "0%", "B2", "0%"), linacBeams));
-            Assert.Equal("Pt.Treated", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "50%"), linacBeams));
-            Assert.Equal("Completed", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "100%"), linacBeams));
+            Assert.Equal("Pt.Treated", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "61.9933554817276%"), linacBeams));
+            Assert.Equal("Completed", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "99.6%"), linacBeams));
         }
 
         [Fact]
@@ -171,6 +179,7 @@ namespace TORVORO.OIS.Tests
             beams[0].IsCompleted = true;
 
             Assert.Equal("Completed", Helper.GetTreatmentStatus(Actual("B1", "0%", "B2", "100%"), beams));
+            Assert.Equal("Pt.Treated", Helper.GetTreatmentStatus(Actual("B1", "100%", "B2", "50%"), beams));
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Dicom.Data;
 using TORVORO.Common;
 using TORVORO.OIS;
@@ -25,11 +24,12 @@ namespace TORVORO.OIS.Tests
             return CommonHelper.GetBeamDataRow(beamName, type, rows);
         }
 
-        private static void Open(bool partial = false, params string[] planReplacements)
+        private static string Open(bool partial = false, params string[] planReplacements)
         {
-            TestStore.Create(partial, true, planReplacements);
+            string store = TestStore.Create(partial, true, planReplacements);
             Assert.Equal(0, Ois.OpenPatient());
             Ois.DownLoadPlan();
+            return store;
         }
 
         private static void Deliver(string beamName, double cure, bool saveTempPlan = false)
@@ -56,17 +56,6 @@ namespace TORVORO.OIS.Tests
             return XmlConvert.DeserializeObject<ScheduledActivityRecord>(File.ReadAllText(Path.Combine(store, "ScheduledActivityRecord.xml")));
         }
 
-        private static string WaitForTempPlan(string text)
-        {
-            for (int i = 0; i < 100; i++)
-            {
-                string xml = File.Exists(TestStore.TempPlanXml) ? File.ReadAllText(TestStore.TempPlanXml) : "";
-                if (xml.Contains(text)) return xml;
-                Thread.Sleep(50);
-            }
-            throw new TimeoutException("TempPlan.xml never held " + text);
-        }
-
         [Fact]
         public void WholeSessionUploadsRecordAndReportsStatus()
         {
@@ -79,7 +68,13 @@ namespace TORVORO.OIS.Tests
             string record = Directory.GetFiles(TestStore.SendDir).Single();
             Assert.True(File.Exists(Path.Combine(store, Path.GetFileName(record))));
             Assert.False(Ois._IsOpenedPatient);
-            Thread.Sleep(300);
+            Assert.False(File.Exists(TestStore.TempPlanXml));
+
+            // With no schedule in the OIS no patient is opened and nothing is written or sent.
+            store = TestStore.Create(withSchedule: false);
+            Ois.OISInterFaceWorkFlow();
+            Assert.Empty(Directory.GetFiles(TestStore.SendDir));
+            Assert.False(File.Exists(Path.Combine(store, "ScheduledActivityRecord.xml")));
         }
 
         [Fact]
@@ -137,15 +132,15 @@ namespace TORVORO.OIS.Tests
             Open();
 
             Deliver("B1", 1.5, true);
-            WaitForTempPlan("<CureDuration>1.5</CureDuration>");
+            Deliver("B2", 1, true);
             Deliver("B1", 2, true);
-            string xml = WaitForTempPlan("<CureDuration>2</CureDuration>");
 
             Assert.Equal(new object[] { "2", "30", "100%" }, Row("B1", "Actual").ItemArray.Skip(4).Take(3));
-            TempPlan saved = XmlConvert.DeserializeObject<TempPlan>(xml);
+            TempPlan saved = XmlConvert.DeserializeObject<TempPlan>(File.ReadAllText(TestStore.TempPlanXml));
             Assert.Equal("1.2.3.4.100.1", saved.PlanInstanceUID);
             Assert.Equal(4, saved.CurrentFraction);
-            Assert.Equal("B1", saved.Beams.Single().BeamNumber);
+            Assert.Equal(new[] { "B1", "B2" }, saved.Beams.Select(b => b.BeamNumber));
+            Assert.Equal(new[] { 2.0, 1.0 }, saved.Beams.Select(b => b.CureDuration));
         }
 
         [Fact]
@@ -208,8 +203,10 @@ namespace TORVORO.OIS.Tests
         [Fact]
         public void PartialTreatmentReplaysTheSavedBeamsAndCloses()
         {
+            // The plan's first fraction: no summary record in the OIS yet.
             string store = TestStore.Create();
-            TempPlan saved = new TempPlan { PlanInstanceUID = "1.2.3.4.100.1", CurrentFraction = 4, ScheduledActivitySer = 42, TrainingMode = "false" };
+            File.Delete(Path.Combine(store, "summary.dcm"));
+            TempPlan saved = new TempPlan { PlanInstanceUID = "1.2.3.4.100.1", CurrentFraction = 1, ScheduledActivitySer = 42, TrainingMode = "false" };
             saved.Beams.Add(new TempBeam { BeamNumber = "B1", CureDuration = 2, PlanDuration = 2, Angle = "50" });
             File.WriteAllText(TestStore.TempPlanXml, XmlConvert.SerializeObject(saved));
 
@@ -219,6 +216,7 @@ namespace TORVORO.OIS.Tests
             Assert.Equal("Pt.Treated", SentActivity(store).Plans.Plan.TreatmentStatus);
             DcmDataset beam = SessionBeams(SentRecord()).Single();
             Assert.Equal("B1", beam.GetString(DicomTags.BeamName, ""));
+            Assert.Equal("1", beam.GetString(DicomTags.CurrentFractionNumber, ""));
             Assert.Equal("50", beam.GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems[1].Dataset.GetString(DicomTags.GantryAngle, ""));
             Assert.False(File.Exists(TestStore.TempPlanXml));
         }
@@ -226,19 +224,22 @@ namespace TORVORO.OIS.Tests
         [Fact]
         public void PartiallyTreatedPlanResumesFromTheLastRecord()
         {
-            Open(partial: true);
+            string store = Open(partial: true);
 
             Assert.True(File.Exists(Path.Combine(TestStore.ReceiveDir, "1.2.3.4.100.30.dcm")));
             Assert.Equal(3, Ois._CurrentFraction);
             Assert.Equal(new object[] { "2", "30", "100%" }, Row("B1", "Actual").ItemArray.Skip(4).Take(3));
             Assert.Equal(new[] { "B2", "S1", "S2" }, Ois._BeamPlans.Select(b => b.BeamName));
 
-            Deliver("B2", 2);
+            Deliver("B2", 1);
             Ois.GenerateFile();
 
             DcmDataset record = SentRecord();
             Assert.NotEqual("1.2.3.4.100.30", record.GetString(DicomTags.SOPInstanceUID, ""));
             Assert.Equal(new[] { "B1", "B2" }, SessionBeams(record).Select(b => b.GetString(DicomTags.BeamName, "")));
+            // B1, finished in the earlier record, counts neither in the total nor in what is expected.
+            Assert.True(Ois.ClosePatient());
+            Assert.Equal("Pt.Treated", SentActivity(store).Plans.Plan.TreatmentStatus);
         }
 
         [Fact]
