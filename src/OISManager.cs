@@ -393,22 +393,20 @@ namespace TORVORO.OIS
                             _SummaryRecordFile = "." + strTempFile;
                         }
                     }
-
-                    if (!_CompletePartialSession)
-                    {
-                        // Outside a completing partial session this increments once for every file
-                        // in the receive folder. With a plan and a summary record present, the
-                        // fraction read from the record is therefore raised by the number of files
-                        // processed after it.
-                        _CurrentFraction++;
-                    }
-                    // This assumes OpenPatient or PartialTreatment has already created _TempPlan.
-                    _TempPlan.CurrentFraction = _CurrentFraction;
                 }
+
+                if (!_CompletePartialSession)
+                {
+                    // Outside a completing partial session the fraction to treat is the one after
+                    // the summary record's last treated fraction (1 without a summary record).
+                    _CurrentFraction++;
+                }
+                // This assumes OpenPatient or PartialTreatment has already created _TempPlan.
+                _TempPlan.CurrentFraction = _CurrentFraction;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Console.WriteLine(e);
+                throw;
             }
         }
 
@@ -823,8 +821,7 @@ namespace TORVORO.OIS
                     if (!string.IsNullOrEmpty(patientOrigin))
                     {
                         // PatientOrigin must hold at least three backslash-separated numbers.
-                        // Fewer parts, or text that is not a number, throws and ends the
-                        // transformation.
+                        // Fewer parts, or text that is not a number, throws to the caller.
                         string[] patientOriginArr = patientOrigin.Split('\\');
                         patientOriginX = float.Parse(patientOriginArr[0]);
                         patientOriginY = float.Parse(patientOriginArr[1]);
@@ -853,9 +850,8 @@ namespace TORVORO.OIS
                     float isoY = 0.0f;
                     float isoZ = 0.0f;
 
-                    // Enum.Parse throws on a PatientPosition outside EPatientPositionTag. The
-                    // empty catch below then stops the loop, so that beam and any later beams keep
-                    // their untransformed IsocenterPosition.
+                    // Enum.Parse throws on a PatientPosition outside EPatientPositionTag, and the
+                    // exception reaches the caller.
                     EPatientPositionTag positionInfo = (EPatientPositionTag)Enum.Parse(typeof(EPatientPositionTag), _PatientSetup.PatientPosition);
                     switch (positionInfo)
                     {
@@ -915,8 +911,9 @@ namespace TORVORO.OIS
                     beamModel.IsocenterPosition = string.Format("{0}\\{1}\\{2}", isoX + iso_locationX, isoZ + iso_locationY, isoY + iso_locationZ);
                 }
             }
-            catch
+            catch (Exception)
             {
+                throw;
             }
         }
 
@@ -1031,6 +1028,7 @@ namespace TORVORO.OIS
                 // An ICMP ping with a 1000 ms timeout is done first. The DICOM association check
                 // runs only if the host answers.
                 PingReply reply = ping.Send(_Config.RemoteHost, timeout, buffer, pingOptions);
+                ping.Dispose();
 
                 if (reply.Status == IPStatus.Success)
                 {
@@ -1069,16 +1067,17 @@ namespace TORVORO.OIS
         }
 
         /// <summary>
-        /// Every file in the send folder is uploaded.
+        /// Every file in the send folder is uploaded; true only when there is one and all of them
+        /// were uploaded.
         /// </summary>
         private bool SendDicomFiles(List<string> files)
         {
-            bool sendSuccess = false;
+            bool sendSuccess = files.Any();
             try
             {
                 foreach (var file in files)
                 {
-                    sendSuccess = _OISServer.DcmUpload(file, _Config.LocalAE, _Config.RemoteHost, _Config.RemotePort, _Config.RemoteAE);
+                    sendSuccess = _OISServer.DcmUpload(file, _Config.LocalAE, _Config.RemoteHost, _Config.RemotePort, _Config.RemoteAE) && sendSuccess;
                 }
             }
             catch (Exception)
@@ -1126,15 +1125,16 @@ namespace TORVORO.OIS
         /// <param name="peerAETitle"></param>
         /// <param name="sopInstanceUID"></param>
         /// <param name="type"></param>
-        private void DownFile(string aeTitle, string peerHost, int peerPort, string peerAETitle, string sopInstanceUID, string type)
+        /// <param name="attempts"></param>
+        private void DownFile(string aeTitle, string peerHost, int peerPort, string peerAETitle, string sopInstanceUID, string type, int attempts = 3)
         {
             try
             {
-                // This retries by calling itself until DownloadDcmFile reports success, with no
-                // limit on the number of attempts.
-                if (!_OISServer.DownloadDcmFile(aeTitle, peerHost, peerPort, peerAETitle, sopInstanceUID, type))
+                // This retries by calling itself until DownloadDcmFile reports success, at most
+                // attempts times in all; the file is then missing from the receive folder.
+                if (!_OISServer.DownloadDcmFile(aeTitle, peerHost, peerPort, peerAETitle, sopInstanceUID, type) && attempts > 1)
                 {
-                    DownFile(aeTitle, peerHost, peerPort, peerAETitle, sopInstanceUID, type);
+                    DownFile(aeTitle, peerHost, peerPort, peerAETitle, sopInstanceUID, type, attempts - 1);
                 }
             }
             catch (Exception)

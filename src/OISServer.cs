@@ -41,9 +41,9 @@ namespace TORVORO.OIS
             try
             {
                 LoadConfig();
+                IsInstance = true;//OISServer实例化成功
                 //这个SCP的封装，将SCP的监听和SCP的动态图像响应一起起来了。
                 InitSCPThread();//初始化SCP监听
-                IsInstance = true;//OISServer实例化成功
                 //创建Receiver目录
                 if (!Directory.Exists(CommonHelper.GetStartDirectory() + "\\receive"))
                 {
@@ -84,6 +84,7 @@ namespace TORVORO.OIS
             }
             catch (Exception ex)
             {
+                IsInstance = false;
             }
         }
 

@@ -52,6 +52,7 @@ namespace TORVORO.OIS
             catch(Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                Listener.Close();
             }
         } 
         
@@ -90,12 +91,14 @@ namespace TORVORO.OIS
             try
             {
                 IPEndPoint point = new IPEndPoint(IPAddress.Parse(Config.IGSIP), Config.IGSPORT);
-                Socket Client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                Client.Connect(point);
-                byte[] bytcmd = Encoding.UTF8.GetBytes(cmd);
-                int ret = Client.Send(bytcmd);
-                Client.Shutdown(SocketShutdown.Both);
-                Client.Close();
+                using (Socket Client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+                {
+                    Client.Connect(point);
+                    byte[] bytcmd = Encoding.UTF8.GetBytes(cmd);
+                    int ret = Client.Send(bytcmd);
+                    Client.Shutdown(SocketShutdown.Both);
+                    Client.Close();
+                }
                 flag = true;
             }
             catch (Exception ex)
@@ -114,35 +117,46 @@ namespace TORVORO.OIS
             {
                 //收到前端程序发送的指令
                 Socket socket = Listener.Accept();
-                byte[] buffer = new byte[1024];
-                int length = socket.Receive(buffer);
-                RecieveBuffer = Encoding.UTF8.GetString(buffer, 0, length);
-                if (type == "IGS")
+                try
                 {
-                    //收到IGS端系统发送的数据包
-                    if (RecieveBuffer == "REPLY|PATIENT|1")
+                    byte[] buffer = new byte[1024];
+                    int length = socket.Receive(buffer);
+                    RecieveBuffer = Encoding.UTF8.GetString(buffer, 0, length);
+                    if (type == "IGS")
                     {
-                        //通过事件接口方式进行数据回复。
-                        string str = this.CmdContent();
-                        SendMessage(str);
-                    }
-                    else
-                    { 
-                        if (RecieveBuffer == "REPLY|METHOD|1")
+                        //收到IGS端系统发送的数据包
+                        if (RecieveBuffer == "REPLY|PATIENT|1")
                         {
-                            continue;
+                            //通过事件接口方式进行数据回复。
+                            string str = this.CmdContent();
+                            SendMessage(str);
                         }
-                        //解析pngt端发过来的值
-                        if (RecieveBuffer.Contains("Offset_X"))
-                        {
-                            //告诉pngt收到了
-                            SendMessage("REPLY|1");
-                            //发送一个委托返回值
-                            this.IgsFinished();
+                        else
+                        { 
+                            if (RecieveBuffer == "REPLY|METHOD|1")
+                            {
+                                continue;
+                            }
+                            //解析pngt端发过来的值
+                            if (RecieveBuffer.Contains("Offset_X"))
+                            {
+                                //告诉pngt收到了
+                                SendMessage("REPLY|1");
+                                //发送一个委托返回值
+                                this.IgsFinished();
+                            }
                         }
-                    }
 
 
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.ToString());
+                }
+                finally
+                {
+                    socket.Close();
                 }
             }
         }

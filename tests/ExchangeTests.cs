@@ -21,7 +21,9 @@ namespace TORVORO.OIS.Tests
 
         private static string Receive(TcpListener igs)
         {
-            using (Socket socket = igs.AcceptSocket())
+            System.Threading.Tasks.Task<Socket> accept = igs.AcceptSocketAsync();
+            Assert.True(accept.Wait(5000));
+            using (Socket socket = accept.Result)
             {
                 socket.ReceiveTimeout = 5000;
                 byte[] buffer = new byte[1024];
@@ -45,11 +47,22 @@ namespace TORVORO.OIS.Tests
             TcpListener igs = new TcpListener(IPAddress.Loopback, IgsPort);
             igs.Start();
             ManualResetEventSlim finished = new ManualResetEventSlim();
-            SocketManager manager = new SocketManager(() => "PATIENT|PID001", () => finished.Set());
+            int asked = 0;
+            SocketManager manager = new SocketManager(() => ++asked == 1 ? throw new InvalidOperationException() : "PATIENT|PID001", () => finished.Set());
             try
             {
+                // The first answer throws; the manager goes on listening.
+                Send("REPLY|PATIENT|1");
                 Send("REPLY|PATIENT|1");
                 Assert.Equal("PATIENT|PID001", Receive(igs));
+                // Each connection is closed once its message is read.
+                using (TcpClient client = new TcpClient("127.0.0.1", IgsLocalPort))
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes("REPLY|METHOD|1");
+                    client.GetStream().Write(bytes, 0, bytes.Length);
+                    client.ReceiveTimeout = 5000;
+                    Assert.Equal(0, client.GetStream().Read(bytes, 0, bytes.Length));
+                }
                 Send("Offset_X=1.5|Offset_Y=0|Offset_Z=0");
                 Assert.Equal("REPLY|1", Receive(igs));
                 Assert.True(finished.Wait(5000));

@@ -119,6 +119,35 @@ namespace TORVORO.OIS.Tests
         }
 
         [Fact]
+        public void DownLoadPlanFailsWhenThePlanCannotBeRead()
+        {
+            // The OIS gone after the patient is opened: the downloads give up and nothing is read.
+            TestStore.Create();
+            Assert.Equal(0, Ois.OpenPatient());
+            Environment.SetEnvironmentVariable("OIS_STORE", Path.Combine(Path.GetTempPath(), "no-ois-here"));
+            Assert.Throws<NullReferenceException>(() => Ois.DownLoadPlan());
+            Assert.Empty(Directory.GetFiles(TestStore.ReceiveDir));
+
+            Assert.Throws<FormatException>(() => Open(false, "(300a,0078) IS [10]", "(300a,0078) IS [ten]"));
+            Assert.Throws<ArgumentException>(() => Open(false, "CS [HFP]", "CS [SITTING]"));
+        }
+
+        [Fact]
+        public void GetDicomDataCountsOneFractionPastTheSummary()
+        {
+            string store = TestStore.Create();
+            Assert.Equal(0, Ois.OpenPatient());
+            foreach (string name in new[] { "plan", "summary", "photo" })
+            {
+                File.Copy(Path.Combine(store, name + ".dcm"), Path.Combine(TestStore.ReceiveDir, name == "plan" ? "1.2.3.4.100.1" : name));
+            }
+
+            Ois.GetDicomData();
+
+            Assert.Equal(4, Ois._CurrentFraction);
+        }
+
+        [Fact]
         public void ToleranceOutsideTheLocalRangeTakesTheDefault()
         {
             Open(false, "(300a,0044) DS [0.8]", "(300a,0044) DS [3]");
@@ -198,6 +227,20 @@ namespace TORVORO.OIS.Tests
             Assert.False(File.Exists(TestStore.TempPlanXml));
             Assert.False(Ois._IsOpenedPatient);
             Assert.Null(Ois._BeamPlans);
+
+            // A file the OIS does not take, wherever it comes in the send folder, leaves the
+            // status unsent and the resume file in place.
+            store = Open();
+            Deliver("B1", 2, true);
+            Ois.GenerateFile();
+            foreach (string name in new[] { "a.dcm", "b.dcm", "c.dcm" })
+            {
+                File.WriteAllText(Path.Combine(TestStore.SendDir, name), "");
+                Directory.CreateDirectory(Path.Combine(store, name));
+            }
+            Assert.False(Ois.ClosePatient());
+            Assert.False(File.Exists(Path.Combine(store, "ScheduledActivityRecord.xml")));
+            Assert.True(File.Exists(TestStore.TempPlanXml));
         }
 
         [Fact]
