@@ -174,11 +174,11 @@ namespace TORVORO.OIS
                 FluenceModedata.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, planbeaminfo.SpecifiedPrimaryMeterset);
                 FluenceModedata.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, planbeaminfo.SpecifiedPrimaryMeterset);
 
-                FluenceModedata.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, planbeaminfo.SpecifiedPrimaryMeterset);
-                FluenceModedata.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, planbeaminfo.SpecifiedPrimaryMeterset);
+                FluenceModedata.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, dr["Dosage"].ToString());
+                FluenceModedata.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, dr["Dosage"].ToString());
 
                 FluenceModedata.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, planbeaminfo.SpecifiedPrimaryMeterset);
-                FluenceModedata.AddElementWithValue(DicomTags.DeliveredTreatmentTime, planbeaminfo.SpecifiedPrimaryMeterset);
+                FluenceModedata.AddElementWithValue(DicomTags.DeliveredTreatmentTime, dr["Dosage"].ToString());
                 // Only a reading of exactly "100%" counts as a normal end. Any other non-zero
                 // percentage records the interlock value from the row and a MACHINE termination.
                 if (dr["Percent"].ToString() == "100%")

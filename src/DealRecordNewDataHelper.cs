@@ -212,14 +212,13 @@ namespace TORVORO.OIS
                     cPointDataset.AddElementWithValue(DicomTags.TreatmentTerminationCode, "0");
                     cPointDataset.AddElementWithValue(DicomTags.TreatmentVerificationStatus, "VERIFIED");//人工确认 
                     cPointDataset.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, planbeam.SpecifiedPrimaryMeterset);//射野计量值
-                    // Every specified and delivered meterset and time field takes the planned
-                    // SpecifiedPrimaryMeterset. The actual dosage appears only in the control
-                    // points.
+                    // Every specified meterset and time field takes the planned
+                    // SpecifiedPrimaryMeterset, and every delivered one the Dosage of the Actual row.
                     cPointDataset.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, planbeam.SpecifiedPrimaryMeterset);//射野计量值
-                    cPointDataset.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, planbeam.SpecifiedPrimaryMeterset);//射野计量值
-                    cPointDataset.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, planbeam.SpecifiedPrimaryMeterset);//射野计量值
+                    cPointDataset.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, dataRow["Dosage"].ToString());//射野计量值
+                    cPointDataset.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, dataRow["Dosage"].ToString());//射野计量值
                     cPointDataset.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, planbeam.SpecifiedPrimaryMeterset);//射野计量值
-                    cPointDataset.AddElementWithValue(DicomTags.DeliveredTreatmentTime, planbeam.SpecifiedPrimaryMeterset);//实际完成计量值
+                    cPointDataset.AddElementWithValue(DicomTags.DeliveredTreatmentTime, dataRow["Dosage"].ToString());//实际完成计量值
                     // Only the exact text "100%" counts as a normal finish. Any other non-zero
                     // percent is recorded as a machine stop carrying the Interlock column as its
                     // code.

@@ -26,12 +26,11 @@ namespace TORVORO.OIS
 
         /// <summary>
         /// Builds one BeamPlan per beam item and appends it to dicomDataSetConfig.beamPlanSequence;
-        /// the dataset must hold a beam sequence, since it is dereferenced before the null check
-        /// below.
+        /// a dataset without a beam sequence adds none.
         /// </summary>
         public ReadBeamPlanDataHelper(DcmDataset dcmDataset, ref DicomDataSetConfig dicomDataSetConfig)
         {
-            DcmItemSequence beamSequence = dcmDataset.GetItem(DicomTags.BeamSequence) as DcmItemSequence;
+            DcmItemSequence beamSequence = dcmDataset.GetItem(DicomTags.BeamSequence) as DcmItemSequence ?? new DcmItemSequence(DicomTags.BeamSequence);
             // Beams are reordered by TreatmentDeliveryType in descending string order, and the
             // dataset's own sequence is rewritten in that order, so the input dataset is changed
             // as a side effect.
@@ -41,8 +40,6 @@ namespace TORVORO.OIS
             {
                 beamSequence.AddSequenceItem(ii);
             }
-            // This null test comes after the sequence has already been used, so it only guards the
-            // empty case.
             if (beamSequence != null && beamSequence.SequenceItems.Any())
             {
                 for (int i = 0; i < beamSequence.SequenceItems.Count; i++)
@@ -166,8 +163,8 @@ namespace TORVORO.OIS
                     GetToleranceTable(ref beamPlanSeq, dcmDataset, beamPlanSeq.ReferencedToleranceTableNumber, ref dicomDataSetConfig);
                     #endregion
                     #region 获取Fame位置
-                    // ReferencedPatientSetupNumber is read as required, but GeFameOrigin does not
-                    // use it for matching.
+                    // ReferencedPatientSetupNumber is read as required; GeFameOrigin matches it to
+                    // the patient setup's number.
                     GeFameOrigin(ref beamPlanSeq, dcmDataset, item.Dataset.GetElement(DicomTags.ReferencedPatientSetupNumber).GetValueString());
                     #endregion
                     #region 控制点
@@ -327,14 +324,14 @@ namespace TORVORO.OIS
         /// <param name="patientnumber"></param>
         public void GeFameOrigin(ref BeamPlan bm, DcmDataset dcmDataset, string patientnumber)
         {
-            // Takes the first patient setup item carrying the private origin tag, regardless of
-            // patientnumber; if none has it, FameOrigin is left unchanged.
+            // Takes the patient setup item numbered patientnumber when it carries the private
+            // origin tag; otherwise FameOrigin is left unchanged.
             if (dcmDataset.Contains(DicomTags.PatientSetupSequence))
             {
                 DcmItemSequence patientSetupSequence = dcmDataset.GetItem(DicomTags.PatientSetupSequence) as DcmItemSequence;
                 foreach (var PSS in patientSetupSequence.SequenceItems)
                 {
-                    if (DicomPrivateTag.IsExistPrivateTag(PSS.Dataset, PrivateIdentificationCode, FameOriginTag))
+                    if (PSS.Dataset.GetElement(DicomTags.PatientSetupNumber).GetValueString() == patientnumber && DicomPrivateTag.IsExistPrivateTag(PSS.Dataset, PrivateIdentificationCode, FameOriginTag))
                     {
                         bm.FameOrigin = DicomPrivateTag.GetPrivateTagValueString(PSS.Dataset,
                             PrivateIdentificationCode, FameOriginTag, PrivateTagEncoding);

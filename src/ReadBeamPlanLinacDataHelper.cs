@@ -17,9 +17,8 @@ namespace TORVORO.OIS
  
         public ReadBeamPlanLinacDataHelper(DcmDataset dcmDataset, ref DicomDataSetConfig dicomDataSetConfig)
         {
-            // There is no null check before use, so a plan without a beam sequence throws here,
-            // before the null test further down is ever reached.
-            DcmItemSequence dcmItemSequence = (DcmItemSequence)dcmDataset.GetItem(DicomTags.BeamSequence);
+            // A plan without a beam sequence reads as one with no beams.
+            DcmItemSequence dcmItemSequence = (DcmItemSequence)dcmDataset.GetItem(DicomTags.BeamSequence) ?? new DcmItemSequence(DicomTags.BeamSequence);
             // Beams are ordered by treatment delivery type as a string, descending, so the order
             // of beams in the config follows that text and not the beam numbers.
             IList<DcmItemSequenceItem> items
@@ -256,8 +255,8 @@ namespace TORVORO.OIS
             }
         }
         /// <summary>
-        /// The patientnumber argument is not compared. The first setup item that carries the
-        /// private origin tag supplies the value, whatever its setup number.
+        /// The setup item numbered patientnumber supplies the value when it carries the private
+        /// origin tag.
         /// </summary>
         public void GeFameOrigin(ref BeamPlanLinac bm, DcmDataset dcmDataset, string patientnumber)
         {             
@@ -266,7 +265,7 @@ namespace TORVORO.OIS
                 DcmItemSequence dcm = (DcmItemSequence)dcmDataset.GetItem(DicomTags.PatientSetupSequence);
                 foreach (var row in dcm.SequenceItems)
                 {                    
-                    if (DicomPrivateTag.IsExistPrivateTag(row.Dataset, 0x300B, 0x1080))
+                    if (row.Dataset.GetElement(DicomTags.PatientSetupNumber).GetValueString() == patientnumber && DicomPrivateTag.IsExistPrivateTag(row.Dataset, 0x300B, 0x1080))
                     {
                         // The private tag value is decoded as GB2312.
                         bm.FameOrigin = DicomPrivateTag.GetPrivateTagValueString(row.Dataset, 0x300B, 0x1080, "GB2312");

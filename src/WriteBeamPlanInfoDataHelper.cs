@@ -94,10 +94,10 @@ namespace TORVORO.OIS
 
                 sequenceDataset.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
                 sequenceDataset.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
-                sequenceDataset.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
-                sequenceDataset.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, beamPlansDr["Dosage"].ToString());
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, beamPlansDr["Dosage"].ToString());
                 sequenceDataset.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, beamPlan.SpecifiedPrimaryMeterset);
-                sequenceDataset.AddElementWithValue(DicomTags.DeliveredTreatmentTime, beamPlan.SpecifiedPrimaryMeterset);
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredTreatmentTime, beamPlansDr["Dosage"].ToString());
                 //治疗结束状态，如果正常结束，则按NORMAL处理，否则则报告机器断错
                 if (beamPlansDr["Percent"].ToString() == "100%")
                 {

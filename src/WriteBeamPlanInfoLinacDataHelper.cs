@@ -64,13 +64,14 @@ namespace TORVORO.OIS
                 dcmDataset1.AddElementWithValue(DicomTags.TreatmentTerminationCode, "0");
                 dcmDataset1.AddElementWithValue(DicomTags.TreatmentVerificationStatus, "VERIFIED");
                 dcmDataset1.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
-                // The secondary meterset, delivered metersets and both treatment times all take
-                // the primary specified meterset value.
+                // The secondary meterset and the specified treatment time take the primary
+                // specified meterset value; the delivered metersets and time take the Actual
+                // row's Dosage.
                 dcmDataset1.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
+                dcmDataset1.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, dr["Dosage"].ToString());
+                dcmDataset1.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, dr["Dosage"].ToString());
                 dcmDataset1.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, beamPlans.SpecifiedPrimaryMeterset);
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredTreatmentTime, beamPlans.SpecifiedPrimaryMeterset);
+                dcmDataset1.AddElementWithValue(DicomTags.DeliveredTreatmentTime, dr["Dosage"].ToString());
 
                 // Only an exact "100%" string counts as normal. Any other percent is recorded as a
                 // machine termination.

@@ -183,6 +183,23 @@ namespace TORVORO.OIS.Tests
         }
 
         [Fact]
+        public void PlanIsReadAndItsRecordStatesTheDeliveredMeterset()
+        {
+            DicomDataSetConfig config = new DicomDataSetConfig();
+            string setups = "(300a,0180) SQ (Sequence with explicit length #=1)\n";
+
+            // Setup 2, which no beam references, comes first and has its own frame origin.
+            Helper.ReadDicomNew(Plan(setups, setups + "  (fffe,e000) na\n    (300a,0182) IS [2]\n    (300b,0010) LO [OUR]\n    (300b,1080) DS [1\\2\\3]\n  (fffe,e00d) na\n"), ref config);
+            Helper.WriteDicomNew(config, Actual("B1", "50%", "B2", "0%"), "4");
+
+            Assert.Equal(@"10\20\30", config.beamPlanSequence[0].FameOrigin);
+            Assert.Equal("1", SessionBeams().Single().GetString(DicomTags.DeliveredPrimaryMeterset, ""));
+            config = new DicomDataSetConfig();
+            Helper.ReadDicomNew(Plan("(300a,00b0) SQ", "(300a,03a2) SQ"), ref config);
+            Assert.Empty(config.beamPlanSequence);
+        }
+
+        [Fact]
         public void LinacPlanIsReadAndItsRecordWrittenUpToPointIndex()
         {
             DicomDataSetConfig config = new DicomDataSetConfig();
@@ -197,7 +214,7 @@ namespace TORVORO.OIS.Tests
             Assert.Equal(new[] { 10.0, 50.0 }, b1.angleContentSequenceLinac.Select(a => a.GantryAngle));
             Assert.Equal(@"-50\50", b1.angleContentSequenceLinac[0].beamLimitingDevicePositionSequence.Single().LeafJawPositions);
             DcmDataset beam = SessionBeams().Single();
-            Assert.Equal(new[] { "B1", "MACHINE", "7" }, new[] { beam.GetString(DicomTags.BeamName, ""), beam.GetString(DicomTags.TreatmentTerminationStatus, ""), beam.GetString(DicomTags.TreatmentTerminationCode, "") });
+            Assert.Equal(new[] { "B1", "MACHINE", "7", "1" }, new[] { beam.GetString(DicomTags.BeamName, ""), beam.GetString(DicomTags.TreatmentTerminationStatus, ""), beam.GetString(DicomTags.TreatmentTerminationCode, ""), beam.GetString(DicomTags.DeliveredPrimaryMeterset, "") });
             DcmDataset point = beam.GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems.Single().Dataset;
             Assert.Equal(new[] { "1", "220" }, new[] { point.GetString(DicomTags.DeliveredMeterset, ""), point.GetString(DicomTags.GantryAngle, "") });
         }
@@ -218,6 +235,7 @@ namespace TORVORO.OIS.Tests
             Assert.Equal(new[] { "B1", "B2" }, beams.Select(b => b.GetString(DicomTags.BeamName, "")));
             Assert.Equal("30", beams[0].GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems[1].Dataset.GetString(DicomTags.GantryAngle, ""));
             Assert.Equal("220", beams[1].GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems[1].Dataset.GetString(DicomTags.GantryAngle, ""));
+            Assert.Equal("1", beams[1].GetString(DicomTags.DeliveredPrimaryMeterset, ""));
             Assert.NotEqual("1.2.3.4.100.30", Path.GetFileNameWithoutExtension(Directory.GetFiles(TestStore.SendDir).Single()));
         }
 
@@ -233,7 +251,7 @@ namespace TORVORO.OIS.Tests
             helper.CreateNewReordList(config, Actual("B1", "50%", "B2", "0%"), "3");
 
             DcmDataset beam = SessionBeams().Single();
-            Assert.Equal("B1", beam.GetString(DicomTags.BeamName, ""));
+            Assert.Equal(new[] { "B1", "1" }, new[] { beam.GetString(DicomTags.BeamName, ""), beam.GetString(DicomTags.DeliveredPrimaryMeterset, "") });
             Assert.Equal("220", beam.GetSQ(DicomTags.ControlPointDeliverySequence).SequenceItems.Single().Dataset.GetString(DicomTags.GantryAngle, ""));
         }
 

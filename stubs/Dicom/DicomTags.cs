@@ -274,6 +274,8 @@ namespace Dicom.Data
         public static readonly DicomTag CumulativeMetersetWeight = Tag(0x300A, 0x0134, DicomVR.DS);
         /// <summary>PatientSetupSequence (300A,0180), SQ.</summary>
         public static readonly DicomTag PatientSetupSequence = Tag(0x300A, 0x0180, DicomVR.SQ);
+        /// <summary>PatientSetupNumber (300A,0182), IS.</summary>
+        public static readonly DicomTag PatientSetupNumber = Tag(0x300A, 0x0182, DicomVR.IS);
         /// <summary>FixationDeviceSequence (300A,0190), SQ.</summary>
         public static readonly DicomTag FixationDeviceSequence = Tag(0x300A, 0x0190, DicomVR.SQ);
         /// <summary>FixationDeviceType (300A,0192), CS.</summary>
