@@ -569,12 +569,12 @@ namespace TORVORO.OIS
                     string faultInfo_ = "The Dicom File Missing PatientComments(0010,4000)!";
                     warningInfo = warningInfo + (warningInfo.Contains(faultInfo_) ? string.Empty : "\n" + faultInfo_);
                 }
-                // BeamSequence presence is checked a second time here. Its message differs from
-                // the earlier one only in letter case, so it is not de-duplicated against it.
+                // BeamSequence presence is checked a second time here. Its message is the earlier
+                // one, so it is not added twice.
                 if (!dataset.Contains(DicomTags.BeamSequence))
                 {
                     legal = false;
-                    string faultInfo_ = "The Dicom File Missing BeamSequence(300A,00B0)!";
+                    string faultInfo_ = "The Dicom File Missing BeamSequence(300a,00b0)!";
                     faultInfo = faultInfo + (faultInfo.Contains(faultInfo_) ? string.Empty : "\n" + faultInfo_);
                 }
                 else
@@ -635,10 +635,7 @@ namespace TORVORO.OIS
                                     }
                                 }
 
-                                // GetElement here is not guarded by Contains. A beam without
-                                // TreatmentDeliveryType makes this throw, and the catch below then
-                                // returns false; the messages collected so far are kept.
-                                if (item.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString() == "TREATMENT")
+                                if (item.Dataset.Contains(DicomTags.TreatmentDeliveryType) && item.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString() == "TREATMENT")
                                 {
                                     DcmItemSequence controlpointsequence = (DcmItemSequence)item.Dataset.GetItem(DicomTags.ControlPointSequence);  //read ControlPointSequence
                                     if (controlpointsequence != null && controlpointsequence.SequenceItems.Any())
@@ -666,10 +663,9 @@ namespace TORVORO.OIS
                                             string faultInfo_ = "The Dicom File Tag[" + item.Dataset.GetElement(DicomTags.BeamName).GetValueString() + "] Missing GantryAngle(300A,011e) is empty!";
                                             faultInfo = faultInfo + (faultInfo.Contains(faultInfo_) ? string.Empty : "\n" + faultInfo_);
                                         }
-                                        // This indexes the second control point without checking
-                                        // the count, so a TREATMENT beam with a single control
-                                        // point throws and the whole check returns false.
-                                        if (!controlpointsequence.SequenceItems[1].Dataset.Contains(DicomTags.GantryAngle))
+                                        // A TREATMENT beam with a single control point lacks the
+                                        // second gantry angle too.
+                                        if (controlpointsequence.SequenceItems.Count < 2 || !controlpointsequence.SequenceItems[1].Dataset.Contains(DicomTags.GantryAngle))
                                         {
                                             legal = false;
                                             string faultInfo_ = "The Dicom File Tag[" + item.Dataset.GetElement(DicomTags.BeamName).GetValueString() + "] Missing GantryAngle(300A,011e) is empty!";
@@ -713,7 +709,7 @@ namespace TORVORO.OIS
                                         }
                                     }
                                 }
-                                if (item.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString() == "TREATMENT")
+                                if (item.Dataset.Contains(DicomTags.TreatmentDeliveryType) && item.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString() == "TREATMENT")
                                 {
                                     if (strsetup == "DISTANCE_METER")
                                     {
@@ -742,9 +738,10 @@ namespace TORVORO.OIS
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 legal = false;
+                faultInfo = faultInfo + "\n" + ex.Message;
             }
 
             return legal;
@@ -764,7 +761,7 @@ namespace TORVORO.OIS
             {
                 #region 检查批准状态
                 // GetElement is called without Contains, so a plan with no ApprovalStatus throws
-                // and the catch returns false with no message.
+                // and the catch returns false with the exception's message as a warning.
                 string approval = dataset.GetElement(DicomTags.ApprovalStatus).GetValueString();
                 if (approval != "APPROVED")
                 {
@@ -826,7 +823,7 @@ namespace TORVORO.OIS
                             }
 
                             //Dose检查
-                            if (!CheckDoseValue(dataset, ref warningInfo, BeamEnergyTypeEnum.ConformalCo60))
+                            if (!CheckDoseValue(dataset, ref warningInfo, BeamEnergyTypeEnum.ConformalCo60, int.Parse(item.Dataset.GetElement(DicomTags.BeamNumber).GetValueString())))
                             {
                                 legal = false;
                             }
@@ -839,7 +836,7 @@ namespace TORVORO.OIS
                             }
 
                             //Dose检查
-                            if (!CheckDoseValue(dataset, ref warningInfo, BeamEnergyTypeEnum.FocusedCo60))
+                            if (!CheckDoseValue(dataset, ref warningInfo, BeamEnergyTypeEnum.FocusedCo60, int.Parse(item.Dataset.GetElement(DicomTags.BeamNumber).GetValueString())))
                             {
                                 legal = false;
                             }
@@ -848,21 +845,24 @@ namespace TORVORO.OIS
                 }
                 #endregion
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 legal = false;
+                warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? ex.Message : "\n" + ex.Message);
             }
 
             return legal;
         }
 
         /// <summary>
-        /// Check the Dose
+        /// Check the Dose of the referenced beam numbered beamNumber, with the limits of its type beamtype.
         /// </summary>
         /// <param name="dcmDataset"></param>
         /// <param name="warningInfo"></param>
+        /// <param name="beamtype"></param>
+        /// <param name="beamNumber"></param>
         /// <returns></returns>
-        private bool CheckDoseValue(DcmDataset dcmDataset, ref string warningInfo, BeamEnergyTypeEnum beamtype)
+        private bool CheckDoseValue(DcmDataset dcmDataset, ref string warningInfo, BeamEnergyTypeEnum beamtype, int beamNumber)
         {
             bool legal = true;
 
@@ -881,7 +881,7 @@ namespace TORVORO.OIS
                     // value is kept separately for the focused check.
                     double beammeterset = Math.Ceiling(double.Parse(referencedBeamItem.Dataset.GetElement(DicomTags.BeamMeterset).GetValueString()) * 10) / 10;
                     double temp_beammeterset = double.Parse(referencedBeamItem.Dataset.GetElement(DicomTags.BeamMeterset).GetValueString());
-                    if (beamtype == BeamEnergyTypeEnum.ConformalCo60)
+                    if (beamtype == BeamEnergyTypeEnum.ConformalCo60 && beamNo == beamNumber)
                     {
                         if ((beammeterset < RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.DoseMin || beammeterset > RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.DoseMax))
                         {
@@ -890,7 +890,7 @@ namespace TORVORO.OIS
                             legal = false;
                         }
                     }
-                    else if (beamtype == BeamEnergyTypeEnum.FocusedCo60)
+                    else if (beamtype == BeamEnergyTypeEnum.FocusedCo60 && beamNo == beamNumber)
                     {
                         // For focused beams the raw meterset is multiplied by 60 before it is
                         // compared with the gamma limits. For example, 2.5 is checked as 150. The

@@ -127,6 +127,16 @@ namespace TORVORO.OIS.Tests
         }
 
         [Fact]
+        public void BeamValidationChecksEachBeamsMetersetOnce()
+        {
+            string warning = "", fault = "";
+
+            Helper.DicomFileIntegrityCheck(Plan("(300a,0086) DS [2]", "(300a,0086) DS [200]"), ref warning, ref fault);
+
+            Assert.Single(Lines(warning), l => l.StartsWith("Beam Number: "));
+        }
+
+        [Fact]
         public void GetPlanTypeTellsGammaPlans()
         {
             string plan = Plan();
