@@ -86,9 +86,8 @@ namespace TORVORO.OIS
                                 break;
                             }
                         }
-                        // The outer loop stops once a type was found. A value already in the
-                        // config from before this call also stops it early.
-                        if (!String.IsNullOrEmpty(dicomDataSetConfig.patientInfoConfigData.FixationDeviceType))
+                        // The outer loop stops once this item gave a type.
+                        if (dcmItemSequence2.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.FixationDeviceType)))
                         { break; }
                     }
                 }
@@ -108,7 +107,7 @@ namespace TORVORO.OIS
                         }
                         // The same early stop applies to the setup device type, which is stored as
                         // HeadFrame.
-                        if (!String.IsNullOrEmpty(dicomDataSetConfig.patientInfoConfigData.HeadFrame))
+                        if (dcmItemSequence2.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.SetupDeviceType)))
                         { break; }
                     }
 

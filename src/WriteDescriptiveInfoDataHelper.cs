@@ -12,9 +12,10 @@ namespace TORVORO.OIS
     {
         public WriteDescriptiveInfoDataHelper(ref DcmDataset dcmDataset, DicomDataSetConfig dicomDataSetConfig, DicomUID m_SOPInstanceUID)
         {
+            DateTime now = DateTime.Now;
             dcmDataset.AddElementWithValue(DicomTags.SpecificCharacterSet, dicomDataSetConfig.descriptiveInfoConfigData.SpecificCharacterSet);
-            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationDate, DateTime.Now.Date.ToString("yyyyMMdd"));
-            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationTime, DateTime.Now.ToString("HHmmss"));
+            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationDate, now.ToString("yyyyMMdd"));
+            dcmDataset.AddElementWithValue(DicomTags.InstanceCreationTime, now.ToString("HHmmss"));
             dcmDataset.AddElementWithValue(DicomTags.SOPClassUID, DicomUID.RTBeamsTreatmentRecordStorage.UID);
             dcmDataset.AddElementWithValue(DicomTags.SOPInstanceUID, m_SOPInstanceUID);
             dcmDataset.AddElementWithValue(DicomTags.StudyDate, dicomDataSetConfig.descriptiveInfoConfigData.StudyDate);

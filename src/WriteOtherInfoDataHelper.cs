@@ -11,10 +11,11 @@ namespace TORVORO.OIS
         /// </summary>
         public WriteOtherInfoDataHelper(ref DcmDataset dcmDataset, DicomDataSetConfig dicomDataSetConfig)
         {
-            dcmDataset.AddElementWithValue(DicomTags.FirstTreatmentDate, DateTime.Now.ToString("yyyyMMdd"));
+            DateTime now = DateTime.Now;
+            dcmDataset.AddElementWithValue(DicomTags.FirstTreatmentDate, now.ToString("yyyyMMdd"));
             dcmDataset.AddElementWithValue(DicomTags.CurrentTreatmentStatus, "NORMAL");
-            dcmDataset.AddElementWithValue(DicomTags.TreatmentDate, DateTime.Now.ToString("yyyyMMdd"));
-            dcmDataset.AddElementWithValue(DicomTags.TreatmentTime, DateTime.Now.ToString("HHmmss"));
+            dcmDataset.AddElementWithValue(DicomTags.TreatmentDate, now.ToString("yyyyMMdd"));
+            dcmDataset.AddElementWithValue(DicomTags.TreatmentTime, now.ToString("HHmmss"));
             DcmItemSequence fractionGroupSequenceDataSet = new DcmItemSequence(DicomTags.FractionGroupSummarySequence);
             DcmDataset fractionGroupDataSet = new DcmDataset();
             fractionGroupDataSet.AddElementWithValue(DicomTags.NumberOfFractionsDelivered, "0");
@@ -26,8 +27,8 @@ namespace TORVORO.OIS
             DcmDataset fractionStatusSummaryDataset = new DcmDataset();
             fractionStatusSummaryDataset.AddElementWithValue(DicomTags.TreatmentTerminationStatus, "NORMAL");
             fractionStatusSummaryDataset.AddElementWithValue(DicomTags.ReferencedFractionNumber, dicomDataSetConfig.otherContentInfo.ReferencedFractionNumber);
-            fractionStatusSummaryDataset.AddElementWithValue(DicomTags.TreatmentDate, DateTime.Now.ToString("yyyyMMdd"));
-            fractionStatusSummaryDataset.AddElementWithValue(DicomTags.TreatmentTime, DateTime.Now.ToString("HHmmss"));
+            fractionStatusSummaryDataset.AddElementWithValue(DicomTags.TreatmentDate, now.ToString("yyyyMMdd"));
+            fractionStatusSummaryDataset.AddElementWithValue(DicomTags.TreatmentTime, now.ToString("HHmmss"));
             DcmItemSequenceItem fractionStatusSummaryInnerItem = new DcmItemSequenceItem();
             fractionStatusSummaryInnerItem.Dataset = fractionStatusSummaryDataset;
             fractionStatusSummarySequence.AddSequenceItem(fractionStatusSummaryInnerItem);
