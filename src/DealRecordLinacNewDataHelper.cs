@@ -31,7 +31,7 @@ namespace TORVORO.OIS
         public DealRecordLinacNewDataHelper(string filepath, DicomDataSetConfig planConfig)
         {
             DicomFileFormat SourceDicomFileFormat = new DicomFileFormat();
-            SourceDicomFileFormat.Load(filepath, (DicomTag)null, DicomReadOptions.UseDictionaryForExplicitUN | DicomReadOptions.AllowSeekingForContext | DicomReadOptions.ForcePrivateCreatorToLO, false, true);
+            SourceDicomFileFormat.Load(filepath, null, DicomReadOptions.UseDictionaryForExplicitUN | DicomReadOptions.AllowSeekingForContext | DicomReadOptions.ForcePrivateCreatorToLO, false, true);
             dataset = SourceDicomFileFormat.Dataset;
             filemetainfo = SourceDicomFileFormat.FileMetaInfo;
             _planConfig = planConfig;
@@ -46,7 +46,7 @@ namespace TORVORO.OIS
         public void ReSetDcmDataset()
         {
             DicomFileFormat SourceDicomFileFormat = new DicomFileFormat();
-            SourceDicomFileFormat.Load(_filepath, (DicomTag)null, DicomReadOptions.UseDictionaryForExplicitUN | DicomReadOptions.AllowSeekingForContext | DicomReadOptions.ForcePrivateCreatorToLO, false, true);
+            SourceDicomFileFormat.Load(_filepath, null, DicomReadOptions.UseDictionaryForExplicitUN | DicomReadOptions.AllowSeekingForContext | DicomReadOptions.ForcePrivateCreatorToLO, false, true);
             dataset = SourceDicomFileFormat.Dataset;
             filemetainfo = SourceDicomFileFormat.FileMetaInfo;
         }
@@ -60,21 +60,21 @@ namespace TORVORO.OIS
             // Stays empty when no session beam has this name. Only the first beam with a matching
             // name is read.
             string message = "";
-            DcmItemSequence item = (DcmItemSequence)dataset.GetItem(DicomTags.TreatmentSessionBeamSequence);
-            foreach (DcmItemSequenceItem seqitem in item.SequenceItems)
+            DcmItemSequence sessionBeamSequence = (DcmItemSequence)dataset.GetItem(DicomTags.TreatmentSessionBeamSequence);
+            foreach (DcmItemSequenceItem seqitem in sessionBeamSequence.SequenceItems)
             {
                 if (seqitem.Dataset.GetElement(DicomTags.BeamName).GetValueString() == beamName)
                 {
-                    DcmItemSequence item2 = (DcmItemSequence)seqitem.Dataset.GetItem(DicomTags.ControlPointDeliverySequence);
+                    DcmItemSequence controlPointDeliverySequence = (DcmItemSequence)seqitem.Dataset.GetItem(DicomTags.ControlPointDeliverySequence);
                     // The last control point holds the running totals for the beam, so its
                     // meterset and gantry angle describe where delivery stopped.
-                    DcmDataset data = item2.SequenceItems[item2.SequenceItems.Count - 1].Dataset;
+                    DcmDataset data = controlPointDeliverySequence.SequenceItems[controlPointDeliverySequence.SequenceItems.Count - 1].Dataset;
                     string Dosage = data.GetElement(DicomTags.DeliveredMeterset).GetValueString();
                     string GantryAngle = data.GetElement(DicomTags.GantryAngle).GetValueString();
                     // This is the delivered meterset as a percentage of the planned
                     // TreatmentVolume. For example, 150 delivered against 200 planned gives 150 /
                     // (200 / 100) = 75.
-                    string DoseRateSet = (Convert.ToDouble(Dosage) / (_planConfig.beamPlanLinacSequence.FirstOrDefault((BeamPlanLinac o) => o.BeamName == beamName).TreatmentVolume / 100.0)).ToString();
+                    string DoseRateSet = (Convert.ToDouble(Dosage) / (_planConfig.beamPlanLinacSequence.FirstOrDefault(o => o.BeamName == beamName).TreatmentVolume / 100.0)).ToString();
                     // The result has the form "delivered|gantry|percent". Callers split it on '|'.
                     message = Dosage + "|" + GantryAngle + "|" + DoseRateSet;
                     break;
@@ -87,7 +87,7 @@ namespace TORVORO.OIS
         {
             // The index counts TREATMENT beams only, so setup beams are skipped. Position i of the
             // session beam sequence matches this index.
-            return _planConfig.beamPlanLinacSequence.Where((BeamPlanLinac o) => o.TreatmentDeliveryType == "TREATMENT").ToList()[index];
+            return _planConfig.beamPlanLinacSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").ToList()[index];
         }
 
         /// <summary>
@@ -104,14 +104,14 @@ namespace TORVORO.OIS
             ReSetDcmDataset();
             DicomUID SopInstanceUID = DicomUID.Generate();
             dataset.SetString(DicomTags.SOPInstanceUID, SopInstanceUID.UID);
-            DcmItemSequence item4 = (DcmItemSequence)(dataset.GetItem(DicomTags.TreatmentSessionBeamSequence));
+            DcmItemSequence sessionBeamSequence = (DcmItemSequence)(dataset.GetItem(DicomTags.TreatmentSessionBeamSequence));
 
             // Only the last session entry can be partial. Entries before it stay in the dataset
             // untouched.
-            DcmDataset data4 = item4.SequenceItems[item4.SequenceItems.Count - 1].Dataset;
-            DcmItemSequence item2 = (DcmItemSequence)(data4.GetItem(DicomTags.ControlPointDeliverySequence));
+            DcmDataset lastBeamDataset = sessionBeamSequence.SequenceItems[sessionBeamSequence.SequenceItems.Count - 1].Dataset;
+            DcmItemSequence lastBeamControlPoints = (DcmItemSequence)(lastBeamDataset.GetItem(DicomTags.ControlPointDeliverySequence));
 
-            DcmDataset data = item2.SequenceItems[item2.SequenceItems.Count - 1].Dataset;
+            DcmDataset data = lastBeamControlPoints.SequenceItems[lastBeamControlPoints.SequenceItems.Count - 1].Dataset;
             double Dosage = Convert.ToDouble(data.GetElement(DicomTags.DeliveredMeterset).GetValueString());
 
 
@@ -119,25 +119,25 @@ namespace TORVORO.OIS
             // The comparison is exact. If the last control point delivered the full planned
             // volume, that beam is complete: its entry is kept and the rebuild starts at the next
             // beam. Otherwise that same beam is rebuilt from the new data.
-            if (Dosage == GetPlanBeamInfo(item4.SequenceItems.Count - 1).TreatmentVolume)
+            if (Dosage == GetPlanBeamInfo(sessionBeamSequence.SequenceItems.Count - 1).TreatmentVolume)
             {
                 // The finished entry is put into BeamSequence first. It is removed below and then
                 // added back, so it keeps its place ahead of the new entries.
-                DcmItemSequenceItem lastTreatmentRecord = new DcmItemSequenceItem() { Dataset = data4 };
+                DcmItemSequenceItem lastTreatmentRecord = new DcmItemSequenceItem() { Dataset = lastBeamDataset };
                 BeamSequence.Add(lastTreatmentRecord);
-                skipIndex = item4.SequenceItems.Count;
+                skipIndex = sessionBeamSequence.SequenceItems.Count;
             }
             else
             {
-                skipIndex = item4.SequenceItems.Count - 1;
+                skipIndex = sessionBeamSequence.SequenceItems.Count - 1;
             }
 
             // Declared outside the beam loop, so control point times keep rising across all beams
             // in this session.
             DateTime nowdatetime = DateTime.Now;
-            for (int i = skipIndex; i < dicomDataSetConfig.beamPlanLinacSequence.Where((BeamPlanLinac o) => o.TreatmentDeliveryType == "TREATMENT").Count(); i++)
+            for (int i = skipIndex; i < dicomDataSetConfig.beamPlanLinacSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").Count(); i++)
             {
-                BeamPlanLinac planbeaminfo = dicomDataSetConfig.beamPlanLinacSequence.Where((BeamPlanLinac o) => o.TreatmentDeliveryType == "TREATMENT").ToList()[i];
+                BeamPlanLinac planbeaminfo = dicomDataSetConfig.beamPlanLinacSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").ToList()[i];
                 DataRow dr = CommonHelper.GetBeamDataRow(planbeaminfo.BeamName, "Actual", dataTable);
 
                 // The beam was not delivered at all, so it gets no entry.
@@ -196,7 +196,7 @@ namespace TORVORO.OIS
                 // PointIndex of 3 gives 4 items, which matches NumberOfControlPoints below.
                 for (int j = 0; j <= Convert.ToInt32(dr["PointIndex"]); j++)
                 {
-                    AnglePlanContentInfoLinac anglePlanContentInfol = planbeaminfo.angleContentSequenceLinac[j];
+                    AnglePlanContentInfoLinac anglePlanContentInfo = planbeaminfo.angleContentSequenceLinac[j];
                     DcmDataset controlPointDeliveryData = new DcmDataset();
                     // Each control point is one second after the one before it, so no two share a
                     // timestamp.
@@ -204,7 +204,7 @@ namespace TORVORO.OIS
                     controlPointDeliveryData.AddElementWithValue(DicomTags.TreatmentControlPointDate, nowdatetime.ToString("yyyyMMdd"));
 
                     controlPointDeliveryData.AddElementWithValue(DicomTags.TreatmentControlPointTime,nowdatetime.ToString("HHmmss"));
-                    controlPointDeliveryData.AddElementWithValue(DicomTags.PatientSupportAngle, anglePlanContentInfol.PatientSupportAngle);
+                    controlPointDeliveryData.AddElementWithValue(DicomTags.PatientSupportAngle, anglePlanContentInfo.PatientSupportAngle);
 
                     // The point where delivery stopped takes the measured angle and dose from the
                     // row. Earlier points copy their planned values.
@@ -214,15 +214,15 @@ namespace TORVORO.OIS
                         controlPointDeliveryData.AddElementWithValue(DicomTags.DeliveredMeterset, dr["Dosage"].ToString());
                         // This is the planned meterset up to this point. For example, a cumulative
                         // weight of 0.5 with a final weight of 1 and a volume of 200 gives 100.
-                        double SpecifiedMeterset = anglePlanContentInfol.CumulativeMetersetWeight / planbeaminfo.FinalCumulativeMetersetWeight * planbeaminfo.TreatmentVolume;
+                        double SpecifiedMeterset = anglePlanContentInfo.CumulativeMetersetWeight / planbeaminfo.FinalCumulativeMetersetWeight * planbeaminfo.TreatmentVolume;
                         controlPointDeliveryData.AddElementWithValue(DicomTags.SpecifiedMeterset, SpecifiedMeterset);
-                        controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContentInfol.DoseRateSet);
+                        controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContentInfo.DoseRateSet);
                         if (SpecifiedMeterset != 0)
                         {
                             // The set rate is scaled by delivered over specified. For example, 90
                             // / 100 * 600 gives 540. A specified value of zero writes "0" instead,
                             // which avoids dividing by zero.
-                            controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateDelivered, Convert.ToDouble(dr["Dosage"].ToString()) / SpecifiedMeterset * anglePlanContentInfol.DoseRateSet);
+                            controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateDelivered, Convert.ToDouble(dr["Dosage"].ToString()) / SpecifiedMeterset * anglePlanContentInfo.DoseRateSet);
                         }
                         else
                         {
@@ -231,16 +231,16 @@ namespace TORVORO.OIS
                     }
                     else
                     {
-                        controlPointDeliveryData.AddElementWithValue(DicomTags.GantryAngle, anglePlanContentInfol.GantryAngle);
+                        controlPointDeliveryData.AddElementWithValue(DicomTags.GantryAngle, anglePlanContentInfo.GantryAngle);
 
-                        controlPointDeliveryData.AddElementWithValue(DicomTags.DeliveredMeterset, anglePlanContentInfol.TreatmentVolume);
+                        controlPointDeliveryData.AddElementWithValue(DicomTags.DeliveredMeterset, anglePlanContentInfo.TreatmentVolume);
 
-                        double SpecifiedMeterset = anglePlanContentInfol.CumulativeMetersetWeight / planbeaminfo.FinalCumulativeMetersetWeight * planbeaminfo.TreatmentVolume;
+                        double SpecifiedMeterset = anglePlanContentInfo.CumulativeMetersetWeight / planbeaminfo.FinalCumulativeMetersetWeight * planbeaminfo.TreatmentVolume;
                         controlPointDeliveryData.AddElementWithValue(DicomTags.SpecifiedMeterset, SpecifiedMeterset);
-                        controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContentInfol.DoseRateSet);
+                        controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContentInfo.DoseRateSet);
                         if (SpecifiedMeterset != 0)
                         {
-                            controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateDelivered, anglePlanContentInfol.TreatmentVolume / SpecifiedMeterset * anglePlanContentInfol.DoseRateSet);
+                            controlPointDeliveryData.AddElementWithValue(DicomTags.DoseRateDelivered, anglePlanContentInfo.TreatmentVolume / SpecifiedMeterset * anglePlanContentInfo.DoseRateSet);
                         }
                         else
                         {
@@ -248,8 +248,8 @@ namespace TORVORO.OIS
                         }
                     }
                     controlPointDeliveryData.AddElementWithValue(DicomTags.ReferencedControlPointIndex, j);
-                    controlPointDeliveryData.AddElementWithValue(DicomTags.NominalBeamEnergyUnit, anglePlanContentInfol.NominalBeamEnergyUnit);
-                    controlPointDeliveryData.AddElementWithValue(DicomTags.NominalBeamEnergy, anglePlanContentInfol.NominalBeamEnergy);
+                    controlPointDeliveryData.AddElementWithValue(DicomTags.NominalBeamEnergyUnit, anglePlanContentInfo.NominalBeamEnergyUnit);
+                    controlPointDeliveryData.AddElementWithValue(DicomTags.NominalBeamEnergy, anglePlanContentInfo.NominalBeamEnergy);
 
                     DcmItemSequence BeamLimitingDevicePosition = new DcmItemSequence(DicomTags.BeamLimitingDevicePositionSequence);
                     DcmDataset beamLimitingDevicedata = new DcmDataset();
@@ -258,11 +258,11 @@ namespace TORVORO.OIS
                     beamLimitingDevicedata.AddElementWithValue(DicomTags.RTBeamLimitingDeviceType, "ASYMX");
                     beamLimitingDevicedata.AddElementWithValueString(DicomTags.LeafJawPositions, "0\\0");
 
-                    DcmItemSequenceItem item9 = new DcmItemSequenceItem();
-                    item9.Dataset = beamLimitingDevicedata;
-                    BeamLimitingDevicePosition.AddSequenceItem(item9);
+                    DcmItemSequenceItem beamLimitingDeviceItem = new DcmItemSequenceItem();
+                    beamLimitingDeviceItem.Dataset = beamLimitingDevicedata;
+                    BeamLimitingDevicePosition.AddSequenceItem(beamLimitingDeviceItem);
 
-                    foreach (BeamLimitingDevicePositionSequence device in anglePlanContentInfol.beamLimitingDevicePositionSequence)
+                    foreach (BeamLimitingDevicePositionSequence device in anglePlanContentInfo.beamLimitingDevicePositionSequence)
                     {
                         DcmDataset devicedata = new DcmDataset();
                         devicedata.AddElementWithValue(DicomTags.RTBeamLimitingDeviceType, device.RTBeamLimitingDeviceType);
@@ -272,9 +272,9 @@ namespace TORVORO.OIS
                         BeamLimitingDevicePosition.AddSequenceItem(deviceitem);
                     }
                     controlPointDeliveryData.AddItem(BeamLimitingDevicePosition);
-                     controlPointDeliveryData.AddElementWithValue(DicomTags.GantryRotationDirection, anglePlanContentInfol.GantryRotationDirection);
-                    controlPointDeliveryData.AddElementWithValue(DicomTags.BeamLimitingDeviceAngle, anglePlanContentInfol.BeamLimitingDeviceAngle);
-                    controlPointDeliveryData.AddElementWithValue(DicomTags.BeamLimitingDeviceRotationDirection, anglePlanContentInfol.BeamLimitingDeviceRotationDirection);
+                     controlPointDeliveryData.AddElementWithValue(DicomTags.GantryRotationDirection, anglePlanContentInfo.GantryRotationDirection);
+                    controlPointDeliveryData.AddElementWithValue(DicomTags.BeamLimitingDeviceAngle, anglePlanContentInfo.BeamLimitingDeviceAngle);
+                    controlPointDeliveryData.AddElementWithValue(DicomTags.BeamLimitingDeviceRotationDirection, anglePlanContentInfo.BeamLimitingDeviceRotationDirection);
 
                     // Only the DISTANCE_METER and LASER_POINTER head frames get table positions.
                     // Any other value leaves them out.
@@ -341,9 +341,9 @@ namespace TORVORO.OIS
                         controlPointDeliveryData.AddElementWithValue(DicomTags.TableTopLongitudinalPosition, y);
                         controlPointDeliveryData.AddElementWithValue(DicomTags.TableTopLateralPosition, x);
                     }
-                    DcmItemSequenceItem item7 = new DcmItemSequenceItem();
-                    item7.Dataset = controlPointDeliveryData;
-                    controlPointDeliverySequence.AddSequenceItem(item7);
+                    DcmItemSequenceItem controlPointDeliveryItem = new DcmItemSequenceItem();
+                    controlPointDeliveryItem.Dataset = controlPointDeliveryData;
+                    controlPointDeliverySequence.AddSequenceItem(controlPointDeliveryItem);
                 }
                 FluenceModedata.AddItem(controlPointDeliverySequence);
                 // This must equal the number of control points written in the loop above.
@@ -353,18 +353,18 @@ namespace TORVORO.OIS
                 DcmDataset cumulativeDoseReferenceDoseValue = new DcmDataset();
                 cumulativeDoseReferenceDoseValue.AddElementWithValue(DicomTags.CalculatedDoseReferenceDoseValue, "unknown");
                 cumulativeDoseReferenceDoseValue.AddElementWithValue(DicomTags.ReferencedDoseReferenceNumber, "1");
-                DcmItemSequenceItem item6 = new DcmItemSequenceItem();
-                item6.Dataset = cumulativeDoseReferenceDoseValue;
-                datacumulativeDose.AddSequenceItem(item6);
+                DcmItemSequenceItem cumulativeDoseItem = new DcmItemSequenceItem();
+                cumulativeDoseItem.Dataset = cumulativeDoseReferenceDoseValue;
+                datacumulativeDose.AddSequenceItem(cumulativeDoseItem);
                 FluenceModedata.AddItem(datacumulativeDose);
 
 
-                DcmItemSequenceItem item5 = new DcmItemSequenceItem();
-                item5.Dataset = FluenceModedata;
-                BeamSequence.Add(item5);
+                DcmItemSequenceItem sessionBeamItem = new DcmItemSequenceItem();
+                sessionBeamItem.Dataset = FluenceModedata;
+                BeamSequence.Add(sessionBeamItem);
             }
 
-            (dataset.GetItem(DicomTags.TreatmentSessionBeamSequence) as DcmItemSequence).SequenceItems.Remove(item4.SequenceItems[item4.SequenceItems.Count - 1]);
+            (dataset.GetItem(DicomTags.TreatmentSessionBeamSequence) as DcmItemSequence).SequenceItems.Remove(sessionBeamSequence.SequenceItems[sessionBeamSequence.SequenceItems.Count - 1]);
             // The last stored entry has been removed. The kept entry, if any, and then the new
             // entries are appended in plan order.
             foreach (DcmItemSequenceItem item in BeamSequence)
