@@ -34,11 +34,11 @@ namespace TORVORO.OIS
             // Beams are reordered by TreatmentDeliveryType in descending string order, and the
             // dataset's own sequence is rewritten in that order, so the input dataset is changed
             // as a side effect.
-            var seqss = beamSequence.SequenceItems.OrderByDescending(x => x.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString()).ToList();
+            var sortedItems = beamSequence.SequenceItems.OrderByDescending(x => x.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString()).ToList();
             beamSequence.SequenceItems.Clear();
-            foreach (var ii in seqss)
+            foreach (var sortedItem in sortedItems)
             {
-                beamSequence.AddSequenceItem(ii);
+                beamSequence.AddSequenceItem(sortedItem);
             }
             if (beamSequence != null && beamSequence.SequenceItems.Any())
             {

@@ -34,20 +34,20 @@ namespace TORVORO.OIS
             {
                 for (int i = 0; i < dcmItemSequence.SequenceItems.Count; i++)
                 {
-                    DcmItemSequenceItem row1 = dcmItemSequence.SequenceItems[i];
+                    DcmItemSequenceItem item = dcmItemSequence.SequenceItems[i];
                     BeamPlanLinac bm = new BeamPlanLinac();
-                    if (row1.Dataset.Contains(DicomTags.SourceAxisDistance))
+                    if (item.Dataset.Contains(DicomTags.SourceAxisDistance))
                     {
-                        bm.SourceAxisDistance = row1.Dataset.GetElement(DicomTags.SourceAxisDistance).GetValueString();
+                        bm.SourceAxisDistance = item.Dataset.GetElement(DicomTags.SourceAxisDistance).GetValueString();
                     }                   
-                    if (row1.Dataset.Contains(DicomTags.ImageMethod))
+                    if (item.Dataset.Contains(DicomTags.ImageMethod))
                     {
-                        String imageMethod= row1.Dataset.GetElement(DicomTags.ImageMethod).GetValueString();
+                        String imageMethod= item.Dataset.GetElement(DicomTags.ImageMethod).GetValueString();
                         bm.ExtendedSetupInterface= XmlConvert.DeserializeObject<BeamExtendedSetupInterface> (imageMethod);     
                     }
                     // With no ImageMethod, every part of the extended setup interface is created
                     // empty, so later code can read them without checking for null.
-                    if (!row1.Dataset.Contains(DicomTags.ImageMethod))
+                    if (!item.Dataset.Contains(DicomTags.ImageMethod))
                     {
                         bm.ExtendedSetupInterface = new BeamExtendedSetupInterface();
                         bm.ExtendedSetupInterface.PatientOrigin = new PatientOrigin();
@@ -56,57 +56,57 @@ namespace TORVORO.OIS
                         bm.ExtendedSetupInterface.TreatmentInfo = new TreatmentInfo();
                     }
                     
-                    if (row1.Dataset.Contains(DicomTags.InclineAngle))
+                    if (item.Dataset.Contains(DicomTags.InclineAngle))
                     {
-                        bm.InclineAngle =row1.Dataset.GetElement(DicomTags.InclineAngle).GetValueString();
+                        bm.InclineAngle =item.Dataset.GetElement(DicomTags.InclineAngle).GetValueString();
                     }
-                    bm.ReferencedBeamNumber = row1.Dataset.GetElement(DicomTags.BeamNumber).GetValueString();
-                    bm.BeamName = row1.Dataset.GetElement(DicomTags.BeamName).GetValueString();
-                    if (row1.Dataset.Contains(DicomTags.ManufacturersModelName))
+                    bm.ReferencedBeamNumber = item.Dataset.GetElement(DicomTags.BeamNumber).GetValueString();
+                    bm.BeamName = item.Dataset.GetElement(DicomTags.BeamName).GetValueString();
+                    if (item.Dataset.Contains(DicomTags.ManufacturersModelName))
                     {
-                        bm.ManufacturersModelName = row1.Dataset.GetElement(DicomTags.ManufacturersModelName).GetValueString();
+                        bm.ManufacturersModelName = item.Dataset.GetElement(DicomTags.ManufacturersModelName).GetValueString();
                     }                    
-                    if (row1.Dataset.Contains(DicomTags.BeamType))
+                    if (item.Dataset.Contains(DicomTags.BeamType))
                     {
-                        bm.BeamType = row1.Dataset.GetElement(DicomTags.BeamType).GetValueString();
+                        bm.BeamType = item.Dataset.GetElement(DicomTags.BeamType).GetValueString();
                     }
                     else
                     {
                         // A beam with no BeamType tag is treated as STATIC.
                         bm.BeamType = "STATIC";
                     }
-                    bm.RadiationType = row1.Dataset.GetElement(DicomTags.RadiationType).GetValueString();
+                    bm.RadiationType = item.Dataset.GetElement(DicomTags.RadiationType).GetValueString();
                    
 
                    
-                    bm.TreatmentDeliveryType = row1.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString();
-                    bm.NumberOfControlPoints=row1.Dataset.GetElement(DicomTags.NumberOfControlPoints).GetValueString();
-                    bm.BeamNumber = row1.Dataset.GetElement(DicomTags.BeamNumber).GetValueString();
-                    bm.FinalCumulativeMetersetWeight=Convert.ToDouble(row1.Dataset.GetElement(DicomTags.FinalCumulativeMetersetWeight).GetValueString());
+                    bm.TreatmentDeliveryType = item.Dataset.GetElement(DicomTags.TreatmentDeliveryType).GetValueString();
+                    bm.NumberOfControlPoints=item.Dataset.GetElement(DicomTags.NumberOfControlPoints).GetValueString();
+                    bm.BeamNumber = item.Dataset.GetElement(DicomTags.BeamNumber).GetValueString();
+                    bm.FinalCumulativeMetersetWeight=Convert.ToDouble(item.Dataset.GetElement(DicomTags.FinalCumulativeMetersetWeight).GetValueString());
 
                     // This must run before TreatmentVolume is copied from
                     // SpecifiedPrimaryMeterset. It is the only shown step that sets the meterset,
                     // and only when the fraction group references this beam number.
                     ReadFractionElement(ref bm, dcmDataset, bm.BeamNumber, ref dicomDataSetConfig);
 
-                    if (row1.Dataset.Contains(DicomTags.ReferencedToleranceTableNumber))
+                    if (item.Dataset.Contains(DicomTags.ReferencedToleranceTableNumber))
                     {
-                        bm.ReferencedToleranceTableNumber = row1.Dataset.GetElement(DicomTags.ReferencedToleranceTableNumber).GetValueString();
+                        bm.ReferencedToleranceTableNumber = item.Dataset.GetElement(DicomTags.ReferencedToleranceTableNumber).GetValueString();
                     }
                     GetToleranceTable(ref bm, dcmDataset, bm.ReferencedToleranceTableNumber, ref dicomDataSetConfig);
 
-                    GeFameOrigin(ref bm, dcmDataset, row1.Dataset.GetElement(DicomTags.ReferencedPatientSetupNumber).GetValueString());
+                    GeFameOrigin(ref bm, dcmDataset, item.Dataset.GetElement(DicomTags.ReferencedPatientSetupNumber).GetValueString());
 
                     // TreatmentVolume holds the beam meterset. Each control point scales it by its
                     // cumulative weight.
                     bm.TreatmentVolume = bm.SpecifiedPrimaryMeterset;
 
-                    DcmItemSequence dcm2 = (DcmItemSequence)row1.Dataset.GetItem(DicomTags.ControlPointSequence);
-                    if (dcm2 != null && dcm2.SequenceItems.Any())
+                    DcmItemSequence controlPointSequence = (DcmItemSequence)item.Dataset.GetItem(DicomTags.ControlPointSequence);
+                    if (controlPointSequence != null && controlPointSequence.SequenceItems.Any())
                     {
-                        for (int j = 0; j < dcm2.SequenceItems.Count; j++)
+                        for (int j = 0; j < controlPointSequence.SequenceItems.Count; j++)
                         {
-                            DcmDataset row = dcm2.SequenceItems[j].Dataset;
+                            DcmDataset row = controlPointSequence.SequenceItems[j].Dataset;
                             AnglePlanContentInfoLinac angle = new AnglePlanContentInfoLinac();
                             if (row.Contains(DicomTags.GantryAngle))
                             {
@@ -117,7 +117,7 @@ namespace TORVORO.OIS
                                 // When a control point omits the gantry angle, the first control
                                 // point's angle is reused. If the first one lacks it too, this
                                 // throws.
-                                angle.GantryAngle =Convert.ToDouble( dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.GantryAngle).GetValueString());
+                                angle.GantryAngle =Convert.ToDouble( controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.GantryAngle).GetValueString());
                             }
                             if (row.Contains(DicomTags.PatientSupportAngle))
                             {
@@ -125,7 +125,7 @@ namespace TORVORO.OIS
                             }                            
                             else
                             {
-                                angle.PatientSupportAngle = Convert.ToDouble(dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.PatientSupportAngle).GetValueString());
+                                angle.PatientSupportAngle = Convert.ToDouble(controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.PatientSupportAngle).GetValueString());
                             }
 
                             angle.CumulativeMetersetWeight =Convert.ToDouble( row.GetElement(DicomTags.CumulativeMetersetWeight).GetValueString());
@@ -136,34 +136,34 @@ namespace TORVORO.OIS
                             // Dose rate, energy, isocenter and limiting-device angle and direction
                             // are always taken from the first control point, never from the
                             // current one.
-                            if (dcm2.SequenceItems[0].Dataset.Contains(DicomTags.DoseRateSet))
+                            if (controlPointSequence.SequenceItems[0].Dataset.Contains(DicomTags.DoseRateSet))
                             {
-                                angle.DoseRateSet =Convert.ToDouble( dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.DoseRateSet).GetValueString());
+                                angle.DoseRateSet =Convert.ToDouble( controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.DoseRateSet).GetValueString());
                             }
                             else
                             {
                                 // 300 is used when the first control point has no dose rate.
                                 angle.DoseRateSet = 300;
                             }
-                            if (dcm2.SequenceItems[0].Dataset.Contains(DicomTags.IsocenterPosition))
+                            if (controlPointSequence.SequenceItems[0].Dataset.Contains(DicomTags.IsocenterPosition))
                             {
                                 // This is reassigned on every control point with the same
                                 // first-point value.
-                                bm.IsocenterPosition = dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.IsocenterPosition).GetValueString();                               
+                                bm.IsocenterPosition = controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.IsocenterPosition).GetValueString();                               
                             }
                             // An empty energy string gives 0, not a parse failure.
-                            angle.NominalBeamEnergy = dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.NominalBeamEnergy).GetValueString() == "" ? 0 : Double.Parse(dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.NominalBeamEnergy).GetValueString());
+                            angle.NominalBeamEnergy = controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.NominalBeamEnergy).GetValueString() == "" ? 0 : Double.Parse(controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.NominalBeamEnergy).GetValueString());
                             // Any radiation type other than PHOTON is labelled MEV.
                             angle.NominalBeamEnergyUnit = bm.RadiationType == "PHOTON" ? "MV" : "MEV";
 
-                            DcmItemSequence dcm3 = (DcmItemSequence)row.GetItem(DicomTags.BeamLimitingDevicePositionSequence);
-                            if (dcm3 != null && dcm3.SequenceItems.Any())
+                            DcmItemSequence beamLimitingDevicePositionSequence = (DcmItemSequence)row.GetItem(DicomTags.BeamLimitingDevicePositionSequence);
+                            if (beamLimitingDevicePositionSequence != null && beamLimitingDevicePositionSequence.SequenceItems.Any())
                             {
-                                foreach (var row2 in dcm3.SequenceItems)
+                                foreach (var deviceItem in beamLimitingDevicePositionSequence.SequenceItems)
                                 {
                                     BeamLimitingDevicePositionSequence beam = new BeamLimitingDevicePositionSequence();
-                                    beam.RTBeamLimitingDeviceType = row2.Dataset.GetElement(DicomTags.RTBeamLimitingDeviceType).GetValueString();
-                                    beam.LeafJawPositions = row2.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();
+                                    beam.RTBeamLimitingDeviceType = deviceItem.Dataset.GetElement(DicomTags.RTBeamLimitingDeviceType).GetValueString();
+                                    beam.LeafJawPositions = deviceItem.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();
                                     angle.beamLimitingDevicePositionSequence.Add(beam);
                                 }
                             }
@@ -172,10 +172,10 @@ namespace TORVORO.OIS
                                 angle.GantryRotationDirection = row.GetElement(DicomTags.GantryRotationDirection).GetValueString();
                             }
 
-                            angle.BeamLimitingDeviceAngle =double.Parse( dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.BeamLimitingDeviceAngle).GetValueString());
+                            angle.BeamLimitingDeviceAngle =double.Parse( controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.BeamLimitingDeviceAngle).GetValueString());
 
 
-                            angle.BeamLimitingDeviceRotationDirection = dcm2.SequenceItems[0].Dataset.GetElement(DicomTags.BeamLimitingDeviceRotationDirection).GetValueString();                           
+                            angle.BeamLimitingDeviceRotationDirection = controlPointSequence.SequenceItems[0].Dataset.GetElement(DicomTags.BeamLimitingDeviceRotationDirection).GetValueString();                           
 
                             bm.angleContentSequenceLinac.Add(angle);
 
@@ -195,18 +195,18 @@ namespace TORVORO.OIS
         /// </summary>
         public void ReadFractionElement(ref BeamPlanLinac bm, DcmDataset dcmDataset, string beamNumber, ref DicomDataSetConfig dicomDataSetConfig)
         {
-            DcmItemSequence dcm = (DcmItemSequence)dcmDataset.GetItem(DicomTags.FractionGroupSequence);
-            if (dcm != null && dcm.SequenceItems.Any())
+            DcmItemSequence fractionGroupSequence = (DcmItemSequence)dcmDataset.GetItem(DicomTags.FractionGroupSequence);
+            if (fractionGroupSequence != null && fractionGroupSequence.SequenceItems.Any())
             {
-                DcmDataset dataset = dcm.SequenceItems[0].Dataset;
+                DcmDataset dataset = fractionGroupSequence.SequenceItems[0].Dataset;
                 // This overwrites the plan-wide values once for every beam. Only the first group's
                 // values survive.
                 dicomDataSetConfig.otherContentInfo.FractionGroupNumber = dataset.GetElement(DicomTags.FractionGroupNumber).GetValueString();
                 dicomDataSetConfig.otherContentInfo.ReferencedFractionNumber =dataset.GetElement(DicomTags.NumberOfFractionsPlanned).GetValueString();
-                DcmItemSequence dcm2 = (DcmItemSequence)dataset.GetItem(DicomTags.ReferencedBeamSequence);
-                if (dcm2 != null && dcm2.SequenceItems.Any())
+                DcmItemSequence referencedBeamSequence = (DcmItemSequence)dataset.GetItem(DicomTags.ReferencedBeamSequence);
+                if (referencedBeamSequence != null && referencedBeamSequence.SequenceItems.Any())
                 {
-                    foreach (var row in dcm2.SequenceItems)
+                    foreach (var row in referencedBeamSequence.SequenceItems)
                     {
                         // Only the first matching entry is used.
                         if (row.Dataset.GetElement(DicomTags.ReferencedBeamNumber).GetValueString() == beamNumber)

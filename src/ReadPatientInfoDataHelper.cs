@@ -75,39 +75,39 @@ namespace TORVORO.OIS
                 }
                 foreach (var item in dcmItemSequence.SequenceItems)
                 {
-                    DcmItemSequence dcmItemSequence2 = (DcmItemSequence)item.Dataset.GetItem(DicomTags.FixationDeviceSequence);
-                    if (dcmItemSequence2 != null && dcmItemSequence2.SequenceItems.Any())
+                    DcmItemSequence fixationDeviceSequence = (DcmItemSequence)item.Dataset.GetItem(DicomTags.FixationDeviceSequence);
+                    if (fixationDeviceSequence != null && fixationDeviceSequence.SequenceItems.Any())
                     {
-                        foreach (var item1 in dcmItemSequence2.SequenceItems)
+                        foreach (var deviceItem in fixationDeviceSequence.SequenceItems)
                         {
-                            if (item1.Dataset.Contains(DicomTags.FixationDeviceType))
+                            if (deviceItem.Dataset.Contains(DicomTags.FixationDeviceType))
                             {
-                                dicomDataSetConfig.patientInfoConfigData.FixationDeviceType=item1.Dataset.GetElement(DicomTags.FixationDeviceType).GetValueString();
+                                dicomDataSetConfig.patientInfoConfigData.FixationDeviceType=deviceItem.Dataset.GetElement(DicomTags.FixationDeviceType).GetValueString();
                                 break;
                             }
                         }
                         // The outer loop stops once this item gave a type.
-                        if (dcmItemSequence2.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.FixationDeviceType)))
+                        if (fixationDeviceSequence.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.FixationDeviceType)))
                         { break; }
                     }
                 }
                 foreach (var item in dcmItemSequence.SequenceItems)
                 {
-                    DcmItemSequence dcmItemSequence2 = (DcmItemSequence)item.Dataset.GetItem(DicomTags.SetupDeviceSequence);
-                    if (dcmItemSequence2 != null && dcmItemSequence2.SequenceItems.Any())
+                    DcmItemSequence setupDeviceSequence = (DcmItemSequence)item.Dataset.GetItem(DicomTags.SetupDeviceSequence);
+                    if (setupDeviceSequence != null && setupDeviceSequence.SequenceItems.Any())
                     {
-                        foreach (var item1 in dcmItemSequence2.SequenceItems)
+                        foreach (var deviceItem in setupDeviceSequence.SequenceItems)
                         {
-                            if (item1.Dataset.Contains(DicomTags.SetupDeviceType))
+                            if (deviceItem.Dataset.Contains(DicomTags.SetupDeviceType))
                             {
-                                dicomDataSetConfig.patientInfoConfigData.HeadFrame=item1.Dataset.GetElement(DicomTags.SetupDeviceType).GetValueString();
+                                dicomDataSetConfig.patientInfoConfigData.HeadFrame=deviceItem.Dataset.GetElement(DicomTags.SetupDeviceType).GetValueString();
                                 break;
                             }
 
                         }
                         // The same early stop applies to the setup device type, which is stored as
                         // HeadFrame.
-                        if (dcmItemSequence2.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.SetupDeviceType)))
+                        if (setupDeviceSequence.SequenceItems.Any(o => o.Dataset.Contains(DicomTags.SetupDeviceType)))
                         { break; }
                     }
 
