@@ -28,13 +28,13 @@ namespace TORVORO.OIS
             // The control-point clock starts at construction time and runs on across all beams, so
             // timestamps stay strictly increasing for the whole record.
             DateTime dtDate = DateTime.Now;
-            DcmItemSequence dis = new DcmItemSequence(DicomTags.TreatmentSessionBeamSequence);
+            DcmItemSequence treatmentSessionBeamSequence = new DcmItemSequence(DicomTags.TreatmentSessionBeamSequence);
 
-            foreach (BeamPlanLinac beamPlans in dicomDataSetConfig.beamPlanLinacSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT"))
+            foreach (BeamPlanLinac beamPlan in dicomDataSetConfig.beamPlanLinacSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT"))
             {
                 // The "Actual" row gives the delivered percent, the interlock code, the last
                 // control point reached, and the final angle and dose.
-                DataRow dr = CommonHelper.GetBeamDataRow(beamPlans.BeamName, "Actual", dataTable);
+                DataRow dr = CommonHelper.GetBeamDataRow(beamPlan.BeamName, "Actual", dataTable);
                 if (dr["Percent"].ToString() == "0%")
                 {
                     continue;
@@ -50,39 +50,39 @@ namespace TORVORO.OIS
                 dcmItemSequenceItem.Dataset = currentDcmDataset;
                 currentPrimaryFluenceModeSequence.AddSequenceItem(dcmItemSequenceItem);
 
-                DcmDataset dcmDataset1 = new DcmDataset();
-                dcmDataset1.AddItem(currentPrimaryFluenceModeSequence);
-                dcmDataset1.AddElementWithValue(DicomTags.SourceAxisDistance, beamPlans.SourceAxisDistance);
-                dcmDataset1.AddElementWithValue(DicomTags.BeamName, beamPlans.BeamName);
-                dcmDataset1.AddElementWithValue(DicomTags.BeamType, beamPlans.BeamType);
-                dcmDataset1.AddElementWithValue(DicomTags.RadiationType, beamPlans.RadiationType);
-                dcmDataset1.AddElementWithValue(DicomTags.TreatmentDeliveryType, beamPlans.TreatmentDeliveryType);
-                dcmDataset1.AddElementWithValue(DicomTags.ReferencedBeamNumber, beamPlans.ReferencedBeamNumber);
-                dcmDataset1.AddElementWithValue(DicomTags.CurrentFractionNumber, currentFractionNumber);
+                DcmDataset sequenceDataset = new DcmDataset();
+                sequenceDataset.AddItem(currentPrimaryFluenceModeSequence);
+                sequenceDataset.AddElementWithValue(DicomTags.SourceAxisDistance, beamPlan.SourceAxisDistance);
+                sequenceDataset.AddElementWithValue(DicomTags.BeamName, beamPlan.BeamName);
+                sequenceDataset.AddElementWithValue(DicomTags.BeamType, beamPlan.BeamType);
+                sequenceDataset.AddElementWithValue(DicomTags.RadiationType, beamPlan.RadiationType);
+                sequenceDataset.AddElementWithValue(DicomTags.TreatmentDeliveryType, beamPlan.TreatmentDeliveryType);
+                sequenceDataset.AddElementWithValue(DicomTags.ReferencedBeamNumber, beamPlan.ReferencedBeamNumber);
+                sequenceDataset.AddElementWithValue(DicomTags.CurrentFractionNumber, currentFractionNumber);
                 // Termination code defaults to "0". On a partial delivery it is written again with
                 // the interlock value further down.
-                dcmDataset1.AddElementWithValue(DicomTags.TreatmentTerminationCode, "0");
-                dcmDataset1.AddElementWithValue(DicomTags.TreatmentVerificationStatus, "VERIFIED");
-                dcmDataset1.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
+                sequenceDataset.AddElementWithValue(DicomTags.TreatmentTerminationCode, "0");
+                sequenceDataset.AddElementWithValue(DicomTags.TreatmentVerificationStatus, "VERIFIED");
+                sequenceDataset.AddElementWithValue(DicomTags.SpecifiedPrimaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
                 // The secondary meterset and the specified treatment time take the primary
                 // specified meterset value; the delivered metersets and time take the Actual
                 // row's Dosage.
-                dcmDataset1.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, beamPlans.SpecifiedPrimaryMeterset);
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, dr["Dosage"].ToString());
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, dr["Dosage"].ToString());
-                dcmDataset1.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, beamPlans.SpecifiedPrimaryMeterset);
-                dcmDataset1.AddElementWithValue(DicomTags.DeliveredTreatmentTime, dr["Dosage"].ToString());
+                sequenceDataset.AddElementWithValue(DicomTags.SpecifiedSecondaryMeterset, beamPlan.SpecifiedPrimaryMeterset);
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredPrimaryMeterset, dr["Dosage"].ToString());
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredSecondaryMeterset, dr["Dosage"].ToString());
+                sequenceDataset.AddElementWithValue(DicomTags.SpecifiedTreatmentTime, beamPlan.SpecifiedPrimaryMeterset);
+                sequenceDataset.AddElementWithValue(DicomTags.DeliveredTreatmentTime, dr["Dosage"].ToString());
 
                 // Only an exact "100%" string counts as normal. Any other percent is recorded as a
                 // machine termination.
                 if (dr["Percent"].ToString() == "100%")
                 {
-                    dcmDataset1.AddElementWithValue(DicomTags.TreatmentTerminationStatus, "NORMAL");
+                    sequenceDataset.AddElementWithValue(DicomTags.TreatmentTerminationStatus, "NORMAL");
                 }
                 else
                 {
-                    dcmDataset1.AddElementWithValue(DicomTags.TreatmentTerminationCode, dr["Interlock"].ToString());
-                    dcmDataset1.AddElementWithValue(DicomTags.TreatmentTerminationStatus, "MACHINE");
+                    sequenceDataset.AddElementWithValue(DicomTags.TreatmentTerminationCode, dr["Interlock"].ToString());
+                    sequenceDataset.AddElementWithValue(DicomTags.TreatmentTerminationStatus, "MACHINE");
                 }
 
 
@@ -95,7 +95,7 @@ namespace TORVORO.OIS
 
                 for (int anglePlanContentIndex = 0; anglePlanContentIndex <= endRow; anglePlanContentIndex++)
                 {
-                    AnglePlanContentInfoLinac anglePlanContent = beamPlans.angleContentSequenceLinac[anglePlanContentIndex];
+                    AnglePlanContentInfoLinac anglePlanContent = beamPlan.angleContentSequenceLinac[anglePlanContentIndex];
 
                     DcmDataset currentDicomDataset = new DcmDataset();
                     // Each control point is stamped one second after the previous one.
@@ -112,15 +112,15 @@ namespace TORVORO.OIS
 
                         // Specified meterset is the cumulative weight's fraction of the beam
                         // volume. Example: weight 0.5 of final 1.0 with volume 200 gives 100.
-                        double a = anglePlanContent.CumulativeMetersetWeight / beamPlans.FinalCumulativeMetersetWeight * beamPlans.TreatmentVolume;
-                        currentDicomDataset.AddElementWithValue(DicomTags.SpecifiedMeterset, a);
+                        double specifiedMeterset = anglePlanContent.CumulativeMetersetWeight / beamPlan.FinalCumulativeMetersetWeight * beamPlan.TreatmentVolume;
+                        currentDicomDataset.AddElementWithValue(DicomTags.SpecifiedMeterset, specifiedMeterset);
                         currentDicomDataset.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContent.DoseRateSet);
                         // Delivered dose rate scales the set rate by delivered over specified.
                         // Example: dose 50 against 100 at rate 400 gives 200. When the specified
                         // meterset is zero, "0" is written so the division never runs.
-                        if (a != 0)
+                        if (specifiedMeterset != 0)
                         {
-                            currentDicomDataset.AddElementWithValue(DicomTags.DoseRateDelivered, Convert.ToDouble(dr["Dosage"].ToString()) / a * anglePlanContent.DoseRateSet);
+                            currentDicomDataset.AddElementWithValue(DicomTags.DoseRateDelivered, Convert.ToDouble(dr["Dosage"].ToString()) / specifiedMeterset * anglePlanContent.DoseRateSet);
                         }
                         else
                         {
@@ -132,12 +132,12 @@ namespace TORVORO.OIS
                         currentDicomDataset.AddElementWithValue(DicomTags.GantryAngle, anglePlanContent.GantryAngle);
                         currentDicomDataset.AddElementWithValue(DicomTags.DeliveredMeterset, anglePlanContent.TreatmentVolume);
 
-                        double c = anglePlanContent.CumulativeMetersetWeight / beamPlans.FinalCumulativeMetersetWeight * beamPlans.TreatmentVolume;
-                        currentDicomDataset.AddElementWithValue(DicomTags.SpecifiedMeterset, c);
+                        double specifiedMeterset = anglePlanContent.CumulativeMetersetWeight / beamPlan.FinalCumulativeMetersetWeight * beamPlan.TreatmentVolume;
+                        currentDicomDataset.AddElementWithValue(DicomTags.SpecifiedMeterset, specifiedMeterset);
                         currentDicomDataset.AddElementWithValue(DicomTags.DoseRateSet, anglePlanContent.DoseRateSet);
-                        if (c != 0)
+                        if (specifiedMeterset != 0)
                         {
-                            currentDicomDataset.AddElementWithValue(DicomTags.DoseRateDelivered, anglePlanContent.TreatmentVolume / c * anglePlanContent.DoseRateSet);
+                            currentDicomDataset.AddElementWithValue(DicomTags.DoseRateDelivered, anglePlanContent.TreatmentVolume / specifiedMeterset * anglePlanContent.DoseRateSet);
                         }
                         else
                         {
@@ -182,17 +182,17 @@ namespace TORVORO.OIS
                     if (dicomDataSetConfig.patientInfoConfigData.HeadFrame == "DISTANCE_METER")
                     {
                         //以机头荧光点为坐标原点，由距离计位置获取体膜位移
-                        string[] strList = beamPlans.FameOrigin.Split('\\');
+                        string[] strList = beamPlan.FameOrigin.Split('\\');
                         double[] shift = DCMtoTPS(
-                            Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[0]),
-                            Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[1]),
-                            Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[2]),
+                            Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[0]),
+                            Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[1]),
+                            Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[2]),
                             Convert.ToDouble(strList[0]),
                             Convert.ToDouble(strList[1]),
                             Convert.ToDouble(strList[2]));
 
                         //设置床的倾角
-                        TPS2IEC(shift[0], shift[1], shift[2], Convert.ToDouble(string.IsNullOrEmpty(beamPlans.InclineAngle) ? "0" : beamPlans.InclineAngle));//正负1.5，正右负左 度
+                        TPS2IEC(shift[0], shift[1], shift[2], Convert.ToDouble(string.IsNullOrEmpty(beamPlan.InclineAngle) ? "0" : beamPlan.InclineAngle));//正负1.5，正右负左 度
 
                         currentDicomDataset.AddElementWithValue(DicomTags.TableTopVerticalPosition, Vertical);
                         currentDicomDataset.AddElementWithValue(DicomTags.TableTopLongitudinalPosition, Longitude);
@@ -210,47 +210,45 @@ namespace TORVORO.OIS
                         double zStand = 0.0;
 
                         //针对三巴刻度值标准设置
-                        if (beamPlans.ManufacturersModelName.ToLower() != "3b")
+                        if (beamPlan.ManufacturersModelName.ToLower() != "3b")
                         {
-                            if (!String.IsNullOrEmpty(beamPlans.FameOrigin))
+                            if (!String.IsNullOrEmpty(beamPlan.FameOrigin))
                             {
-                                string[] strIsocenter = beamPlans.FameOrigin.Split('\\');
-                                xStand = Convert.ToDouble(strIsocenter[0]);
-                                yStand = Convert.ToDouble(strIsocenter[1]);
-                                zStand = Convert.ToDouble(strIsocenter[2]);
+                                string[] strFameOrigin = beamPlan.FameOrigin.Split('\\');
+                                xStand = Convert.ToDouble(strFameOrigin[0]);
+                                yStand = Convert.ToDouble(strFameOrigin[1]);
+                                zStand = Convert.ToDouble(strFameOrigin[2]);
                             }
 
                         }
                         else//三巴以摆位射野的等中心为标准值
                         {
                             // This reads beamPlanSequence, not beamPlanLinacSequence. If there is
-                            // no SETUP beam, bp0 is null and the next line throws.
-                            BeamPlan bp0 = dicomDataSetConfig.beamPlanSequence.FirstOrDefault(o => o.TreatmentDeliveryType == "SETUP");
-                            xStand = Convert.ToDouble(bp0.IsocenterPosition.Split('\\')[0]);
-                            yStand = Convert.ToDouble(bp0.IsocenterPosition.Split('\\')[1]);
-                            zStand = Convert.ToDouble(bp0.IsocenterPosition.Split('\\')[2]);
+                            // no SETUP beam, setupBeam is null and the next line throws.
+                            BeamPlan setupBeam = dicomDataSetConfig.beamPlanSequence.FirstOrDefault(o => o.TreatmentDeliveryType == "SETUP");
+                            xStand = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[0]);
+                            yStand = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[1]);
+                            zStand = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[2]);
                         }
                         //实际值
                         double xR = 0.0;
                         double yR = 0.0;
                         double zR = 0.0;
-                        xR = Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[0]) - xStand;
-                        yR = Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[1]) - yStand;
-                        zR = Convert.ToDouble(beamPlans.IsocenterPosition.Split('\\')[2]) - zStand;
+                        xR = Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[0]) - xStand;
+                        yR = Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[1]) - yStand;
+                        zR = Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[2]) - zStand;
 
                         //Dicom 坐标系转雅 置
                         Dicom2IEC(ref xR, ref yR, ref zR);
                         // All three rotation angles are zero, so each value is just the negated
                         // offset.
                         double[] pos = TranslationbyCompensationAngle.OffectCompensateRotationZXY(-xR, -yR, -zR, -Degree2Radian(0), -Degree2Radian(0), -Degree2Radian(0));
-                        double vertical = pos[0];
+                        double lateral = pos[0];
                         double longitudinal = pos[1];
-                        double lateral = pos[2];
-                        // The vertical and lateral values from pos are written to each other's
-                        // tags, so pos[2] goes into TableTopVerticalPosition.
-                        currentDicomDataset.AddElementWithValue(DicomTags.TableTopVerticalPosition, lateral);
+                        double vertical = pos[2];
+                        currentDicomDataset.AddElementWithValue(DicomTags.TableTopVerticalPosition, vertical);
                         currentDicomDataset.AddElementWithValue(DicomTags.TableTopLongitudinalPosition, longitudinal);
-                        currentDicomDataset.AddElementWithValue(DicomTags.TableTopLateralPosition, vertical);
+                        currentDicomDataset.AddElementWithValue(DicomTags.TableTopLateralPosition, lateral);
                     }
 
 
@@ -258,10 +256,10 @@ namespace TORVORO.OIS
                     currentControlPointDeliveryItem.Dataset = currentDicomDataset;
                     currentControlPointDeliverySequence.AddSequenceItem(currentControlPointDeliveryItem);
                 }
-                dcmDataset1.AddItem(currentControlPointDeliverySequence);
+                sequenceDataset.AddItem(currentControlPointDeliverySequence);
 
                 // Must match the number of control points written: 0 through endRow inclusive.
-                dcmDataset1.AddElementWithValue(DicomTags.NumberOfControlPoints, endRow + 1);
+                sequenceDataset.AddElementWithValue(DicomTags.NumberOfControlPoints, endRow + 1);
                 DcmItemSequence currentReferencedCalculatedDoseReferenceSequence =
                     new DcmItemSequence(DicomTags.ReferencedCalculatedDoseReferenceSequence);
 
@@ -274,13 +272,13 @@ namespace TORVORO.OIS
                 currentReferencedCalculatedDoseReferenceItem.Dataset = currentReferencedCalculatedDoseReferenceDataset;
                 currentReferencedCalculatedDoseReferenceSequence.AddSequenceItem(
                     currentReferencedCalculatedDoseReferenceItem);
-                dcmDataset1.AddItem(currentReferencedCalculatedDoseReferenceSequence);
+                sequenceDataset.AddItem(currentReferencedCalculatedDoseReferenceSequence);
 
-                DcmItemSequenceItem doseReferenceStructureItem = new DcmItemSequenceItem();
-                doseReferenceStructureItem.Dataset = dcmDataset1;
-                dis.AddSequenceItem(doseReferenceStructureItem);
+                DcmItemSequenceItem treatmentSessionBeamSequenceItem = new DcmItemSequenceItem();
+                treatmentSessionBeamSequenceItem.Dataset = sequenceDataset;
+                treatmentSessionBeamSequence.AddSequenceItem(treatmentSessionBeamSequenceItem);
             }
-            dcmDataset.AddItem(dis);
+            dcmDataset.AddItem(treatmentSessionBeamSequence);
         }
 
         /// <summary>
