@@ -110,7 +110,7 @@ namespace TORVORO.OIS
             // the start point, and this class writes DeliveredMeterset "0" there.
             DcmDataset cdDeliveryDcmDataset = controlPointDeliverySequence.SequenceItems[1].Dataset;
             double meterset = Convert.ToDouble(cdDeliveryDcmDataset.GetElement(DicomTags.DeliveredMeterset).GetValueString());
-            int bg = 0;
+            int skipIndex = 0;
             // A finished interrupted beam is detected when its delivered meterset equals the
             // planned Time of the treatment beam at the same position. If so, the beam is kept as
             // is and regeneration starts at the next treatment beam. Otherwise the beam is dropped
@@ -118,16 +118,16 @@ namespace TORVORO.OIS
             if (meterset == GetPlanBeamInfo(sessionBeamSequence.SequenceItems.Count - 1).Time)//如果执行到一半 已加入的下一个射野本来就没要丢弃 将其从假数据中取出来
             {
                 reordlist.Add(new DcmItemSequenceItem { Dataset = dcmDataset });
-                bg = sessionBeamSequence.SequenceItems.Count;
+                skipIndex = sessionBeamSequence.SequenceItems.Count;
             }
             else
             {
-                bg = sessionBeamSequence.SequenceItems.Count - 1;
+                skipIndex = sessionBeamSequence.SequenceItems.Count - 1;
             }
             var time = DateTime.Now;
             // Session beams are matched to plan beams by position in the TREATMENT-only list, so
-            // SETUP beams never count toward bg.
-            for (int i = bg; i < dicomDataSetConfig.beamPlanSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").Count(); i++)//记录需要发生改变的条目
+            // SETUP beams never count toward skipIndex.
+            for (int i = skipIndex; i < dicomDataSetConfig.beamPlanSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").Count(); i++)//记录需要发生改变的条目
             {
 
                 var planbeam = dicomDataSetConfig.beamPlanSequence.Where(o => o.TreatmentDeliveryType == "TREATMENT").ToList()[i];
@@ -284,10 +284,10 @@ namespace TORVORO.OIS
                             }
                             else
                             {
-                                var setbeampal = dicomDataSetConfig.beamPlanSequence.Where(o => o.TreatmentDeliveryType == "SETUP").FirstOrDefault();
-                                dcmfameoriginlat = Convert.ToDouble(setbeampal.IsocenterPosition.Split('\\')[0]);
-                                dcmfameoriginlng = Convert.ToDouble(setbeampal.IsocenterPosition.Split('\\')[1]);
-                                dcmfameoriginvrt = Convert.ToDouble(setbeampal.IsocenterPosition.Split('\\')[2]);
+                                var setupBeam = dicomDataSetConfig.beamPlanSequence.Where(o => o.TreatmentDeliveryType == "SETUP").FirstOrDefault();
+                                dcmfameoriginlat = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[0]);
+                                dcmfameoriginlng = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[1]);
+                                dcmfameoriginvrt = Convert.ToDouble(setupBeam.IsocenterPosition.Split('\\')[2]);
                             }
                             double x = 0;
                             double y = 0;

@@ -1117,8 +1117,8 @@ namespace TORVORO.OIS
                                     if (mlcxPosition < RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.MLCX1PositionMin || mlcxPosition > RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.MLCX1PositionMax)
                                     {
                                         legal = false;
-                                        string MLSXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Number: " + (i + 1) + "; Leaf Position: " + mlcxPosition + ".It shall be in (-20~8).";
-                                        warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLSXPositionInfo : "\n" + MLSXPositionInfo);
+                                        string MLCXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Number: " + (i + 1) + "; Leaf Position: " + mlcxPosition + ".It shall be in (-20~8).";
+                                        warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLCXPositionInfo : "\n" + MLCXPositionInfo);
                                     }
                                 }
                                 else
@@ -1126,16 +1126,16 @@ namespace TORVORO.OIS
                                     if (mlcxPosition < RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.MLCX2PositionMin || mlcxPosition > RangeOfTreatmentParameters.Instance.TreatmentParamThresholdValue.MLCX2PositionMax)
                                     {
                                         legal = false;
-                                        string MLSXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Number: " + (i + 1) + "; Leaf Position: " + mlcxPosition + ".It shall be in (-8~20).";
-                                        warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLSXPositionInfo : "\n" + MLSXPositionInfo);
+                                        string MLCXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Number: " + (i + 1) + "; Leaf Position: " + mlcxPosition + ".It shall be in (-8~20).";
+                                        warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLCXPositionInfo : "\n" + MLCXPositionInfo);
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            string MLSXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Count: " + leafJawPositionArray.Length + "; It shell be 120";//原因是医院MLC的都是120
-                            warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLSXPositionInfo : "\n" + MLSXPositionInfo);
+                            string MLCXPositionInfo = "Beam Name: " + beamName + "; Cp Index: " + cpIndex + "; Leaf Count: " + leafJawPositionArray.Length + "; It shell be 120";//原因是医院MLC的都是120
+                            warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLCXPositionInfo : "\n" + MLCXPositionInfo);
                         }
                     }
                 }
@@ -1149,8 +1149,8 @@ namespace TORVORO.OIS
             bool legal = true;
 
             System.Collections.Generic.List<DcmItemSequenceItem> cpList = cpSequence.SequenceItems.ToList();
-            string[] layJawPositionArray = null;
-            string layJawPositions = "";
+            string[] leafJawPositionArray = null;
+            string leafJawPositions = "";
             string up = "";
             string down = "";
             for (int i = 0; i < cpList.Count; i++)
@@ -1167,16 +1167,16 @@ namespace TORVORO.OIS
                     {
                         if (deviceItem.Dataset.GetElement(DicomTags.RTBeamLimitingDeviceType).GetValueString() == "MLCX")     //read RTBeamLimitingDeviceType
                         {
-                            layJawPositions = deviceItem.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();             //read LeafJawPositions
-                            layJawPositionArray = layJawPositions.Split('\\');
+                            leafJawPositions = deviceItem.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();             //read LeafJawPositions
+                            leafJawPositionArray = leafJawPositions.Split('\\');
                             // The leaf array is taken as two banks of equal length, the first half
                             // against the second half. With 120 values, leaf j (0..59) is paired
                             // with leaf j+60, and a collision is flagged when the first bank's
                             // position is greater than the paired second bank's position.
-                            for (int j = 0; j < layJawPositionArray.Length / 2; j++)
+                            for (int j = 0; j < leafJawPositionArray.Length / 2; j++)
                             {
-                                up = layJawPositionArray[j];
-                                down = layJawPositionArray[j + layJawPositionArray.Length / 2];
+                                up = leafJawPositionArray[j];
+                                down = leafJawPositionArray[j + leafJawPositionArray.Length / 2];
                                 float upValue, downValue;
                                 // A value that fails to parse becomes 0, so a malformed leaf is
                                 // compared as if it sat at zero.
@@ -1189,8 +1189,8 @@ namespace TORVORO.OIS
                                     // 155 is reported as 15.5. The comparison itself uses the raw
                                     // values. The reported leaf numbers are zero-based, unlike the
                                     // one-based numbers reported by CheckMLCXValue.
-                                    string MLSXPositionInfo = string.Format("MLC碰撞检测:控制点{0}中的叶片{1}(位置：{2})和叶片{3}(位置：{4})有碰撞的可能性,请检查病案！", i, j, upValue / 10, j + layJawPositionArray.Length / 2, downValue / 10);
-                                    warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLSXPositionInfo : "\n" + MLSXPositionInfo);
+                                    string MLCXPositionInfo = string.Format("MLC碰撞检测:控制点{0}中的叶片{1}(位置：{2})和叶片{3}(位置：{4})有碰撞的可能性,请检查病案！", i, j, upValue / 10, j + leafJawPositionArray.Length / 2, downValue / 10);
+                                    warningInfo = warningInfo + (string.IsNullOrWhiteSpace(warningInfo) ? MLCXPositionInfo : "\n" + MLCXPositionInfo);
                                 }
                             }
                         }

@@ -132,9 +132,9 @@ namespace TORVORO.OIS
                     if (dicomDataSetConfig.patientInfoConfigData.HeadFrame == "DISTANCE_METER")
                     {
                         string[] fameOrigin = beamPlan.FameOrigin.Split('\\');
-                        double[] dcmWaitParms = DCMtoTPS(Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[0]), Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[1]), Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[2]), Convert.ToDouble(fameOrigin[0]), Convert.ToDouble(fameOrigin[1]), Convert.ToDouble(fameOrigin[2]));
+                        double[] transformPosition = DCMtoTPS(Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[0]), Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[1]), Convert.ToDouble(beamPlan.IsocenterPosition.Split('\\')[2]), Convert.ToDouble(fameOrigin[0]), Convert.ToDouble(fameOrigin[1]), Convert.ToDouble(fameOrigin[2]));
                         //转换TPS坐标系后的X，Y，Z;
-                        TPS2IEC(dcmWaitParms[0], dcmWaitParms[1], dcmWaitParms[2], Convert.ToDouble(!string.IsNullOrEmpty(beamPlan.InclineAngle) ? beamPlan.InclineAngle : "0"));
+                        TPS2IEC(transformPosition[0], transformPosition[1], transformPosition[2], Convert.ToDouble(!string.IsNullOrEmpty(beamPlan.InclineAngle) ? beamPlan.InclineAngle : "0"));
                         sequenceDatasetCP.AddElementWithValue(DicomTags.TableTopVerticalPosition, Vertical);
                         sequenceDatasetCP.AddElementWithValue(DicomTags.TableTopLongitudinalPosition, Longitude);
                         sequenceDatasetCP.AddElementWithValue(DicomTags.TableTopLateralPosition, Latitude);
@@ -295,7 +295,7 @@ namespace TORVORO.OIS
             // The point is shifted by the frame origin, longitudinal and vertical are negated, and
             // then 100 is added to each axis. For example, lat 10, lng 10, vrt 10 with a zero
             // origin gives 110, 90, 90.
-            double[] wait = new double[3];
+            double[] transformPosition = new double[3];
 
             double vLatitude = lat - fameoriginlat;
             double vLongitude = lng - fameoriginlng;
@@ -307,11 +307,11 @@ namespace TORVORO.OIS
             vLongitude = vLongitude + 100;
             vVertical = vVertical + 100;
 
-            wait[0] = vLatitude;    //转换后的X
-            wait[1] = vLongitude;   //转换后的Y
-            wait[2] = vVertical;    //转换后的Z
+            transformPosition[0] = vLatitude;    //转换后的X
+            transformPosition[1] = vLongitude;   //转换后的Y
+            transformPosition[2] = vVertical;    //转换后的Z
 
-            return wait;
+            return transformPosition;
         }
         /// <summary>
         /// TPS坐标系转换到IEC转换系统的坐标
