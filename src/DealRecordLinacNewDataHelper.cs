@@ -151,7 +151,7 @@ namespace TORVORO.OIS
                 
                 if (FluenceModeDataset.AddElement(DicomTags.FluenceMode, DicomVR.CS))
                 {
-                    (FluenceModeDataset.GetCS(DicomTags.FluenceMode)).SetValues("STANDARD".Split(','));
+                    FluenceModeDataset.GetCS(DicomTags.FluenceMode).SetValues("STANDARD".Split(','));
                 }
 
                 DcmItemSequenceItem fluenceItem = new DcmItemSequenceItem();

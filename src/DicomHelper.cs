@@ -249,7 +249,7 @@ namespace TORVORO.OIS
                 // returns.
                 foreach (var item in PatientSetupSequence.SequenceItems)
                 {
-                    if (Dicom.OUR.DicomPrivateTag.IsExistPrivateTag(item.Dataset, (short)0x300B, (short)0x1080))
+                    if (Dicom.OUR.DicomPrivateTag.IsExistPrivateTag(item.Dataset, 0x300B, 0x1080))
                     {
                         // The private tag (300B,1080) is read with GB2312 text encoding. A present
                         // but empty value counts as missing.
@@ -1148,7 +1148,7 @@ namespace TORVORO.OIS
         {
             bool legal = true;
 
-            System.Collections.Generic.List<DcmItemSequenceItem> cpList = cpSequence.SequenceItems.ToList();
+            List<DcmItemSequenceItem> cpList = cpSequence.SequenceItems.ToList();
             string[] leafJawPositionArray = null;
             string leafJawPositions = "";
             string up = "";

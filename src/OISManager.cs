@@ -386,7 +386,7 @@ namespace TORVORO.OIS
                         // the summary record sets the current fraction and _SummaryRecordFile.
                         if (!_RecordSOPInstanceUIDList.Contains(sopInstanceUID))
                         {
-                            _CurrentFraction = ((DcmValueElement<Int32>)dataset.GetSL(DicomTags.LastTreatedFraction)).GetValue();
+                            _CurrentFraction = dataset.GetSL(DicomTags.LastTreatedFraction).GetValue();
                             // This reads ReferencedFractionNumber from the _DicomDataSetConfig
                             // built by the RTPLAN file handled first.
                             _TotalFraction = int.Parse(_DicomDataSetConfig.otherContentInfo.ReferencedFractionNumber);

@@ -105,9 +105,8 @@ namespace TORVORO.OIS
         //提取动态图像，目前需要通过SCU方式发起DICOM图像提取命令（Move方式）：根据SOPInstaceUID和FileType获取动态图像
         public bool DownloadDcmFile(string AE_Title, string Peer_Host, int Peer_Port, string Peer_AE_Title, string sOPInstanceUID, string type)
         {
-            MoveResultStatus flag = MoveResultStatus.Success;
-            flag = OCIDLL.DcmtkDownload(AE_Title, Peer_Host, Peer_Port, Peer_AE_Title, sOPInstanceUID, type);
-            if (flag == MoveResultStatus.Success)
+            MoveResultStatus status = OCIDLL.DcmtkDownload(AE_Title, Peer_Host, Peer_Port, Peer_AE_Title, sOPInstanceUID, type);
+            if (status == MoveResultStatus.Success)
                 return true;
             else
                 return false;
@@ -119,9 +118,8 @@ namespace TORVORO.OIS
         ///<returns></returns>
         public bool DownloadRtRecord(string AE_Title, string Peer_Host, int Peer_Port, string Peer_AE_Title, string sOPInstanceUID, int CurFractionNumber)
         {
-            MoveResultStatus flag = MoveResultStatus.Success;
-            flag = OCIDLL.DcmtkDownloadRtRecord(AE_Title, Peer_Host, Peer_Port, Peer_AE_Title, sOPInstanceUID, CurFractionNumber);
-            if (flag == MoveResultStatus.Success)
+            MoveResultStatus status = OCIDLL.DcmtkDownloadRtRecord(AE_Title, Peer_Host, Peer_Port, Peer_AE_Title, sOPInstanceUID, CurFractionNumber);
+            if (status == MoveResultStatus.Success)
                 return true;
             else
                 return false;
@@ -130,9 +128,8 @@ namespace TORVORO.OIS
         //上传
         public bool DcmUpload(string filePathList, string AE_Title, string Peer_Host, int Peer_Port, string Peer_AE_Title)
         {
-            MoveResultStatus flag = MoveResultStatus.Success;
-            flag = OCIDLL.DcmtkUpload(filePathList, AE_Title, Peer_Host, Peer_Port, Peer_AE_Title);
-            if (flag == MoveResultStatus.Success)
+            MoveResultStatus status = OCIDLL.DcmtkUpload(filePathList, AE_Title, Peer_Host, Peer_Port, Peer_AE_Title);
+            if (status == MoveResultStatus.Success)
                 return true;
             else
                 return false;
@@ -141,8 +138,7 @@ namespace TORVORO.OIS
         //转换格式
         public bool Dcm2Bmp(string strSrcPath, string strSavePath)
         {
-            bool flag = OCIDLL.Dcm2Bmp(strSrcPath, strSavePath);
-            return flag;
+            return OCIDLL.Dcm2Bmp(strSrcPath, strSavePath);
         }
 
         //加载OIS配置

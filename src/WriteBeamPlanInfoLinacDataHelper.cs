@@ -44,7 +44,7 @@ namespace TORVORO.OIS
                 DcmDataset currentDcmDataset = new DcmDataset();
                 if (currentDcmDataset.AddElement(DicomTags.FluenceMode, DicomVR.CS))
                 {
-                    ((DcmMultiStringElement)currentDcmDataset.GetCS(DicomTags.FluenceMode)).SetValues("STANDARD".Split(','));
+                    currentDcmDataset.GetCS(DicomTags.FluenceMode).SetValues("STANDARD".Split(','));
                 }
                 DcmItemSequenceItem dcmItemSequenceItem = new DcmItemSequenceItem();
                 dcmItemSequenceItem.Dataset = currentDcmDataset;

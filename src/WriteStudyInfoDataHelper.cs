@@ -21,7 +21,7 @@ namespace TORVORO.OIS
             // when the element was not already present.
             if (dcmDataset.AddElement(DicomTags.ImplantAssemblyTemplateName, DicomVR.LO))
             {
-                ((DcmStringElement)dcmDataset.GetLO(DicomTags.ImplantAssemblyTemplateName)).SetValues("FDCM0.1".Split(','));
+                dcmDataset.GetLO(DicomTags.ImplantAssemblyTemplateName).SetValues("FDCM0.1".Split(','));
             }
         }
     }
