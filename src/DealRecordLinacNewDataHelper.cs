@@ -443,7 +443,7 @@ namespace TORVORO.OIS
 
         private double Degree2Radian(double degree)
         {
-            return (Math.PI / 180) * degree; ;
+            return (Math.PI / 180) * degree;
         }
 
     }

@@ -595,7 +595,7 @@ namespace TORVORO.OIS
                         iGSParams.InstanceID = _DicomDataSetConfig.descriptiveInfoConfigData.StructSopInstanceUID;
                         // IsocenterPosition holds the transformed "x\y\z" string, so a non-null
                         // value has three parts.
-                        iGSParams.ImagingX = cbctModel.IsocenterPosition != null ? cbctModel.IsocenterPosition.Split('\\')[0] : ""; ;
+                        iGSParams.ImagingX = cbctModel.IsocenterPosition != null ? cbctModel.IsocenterPosition.Split('\\')[0] : "";
                         iGSParams.ImagingY = cbctModel.IsocenterPosition != null ? cbctModel.IsocenterPosition.Split('\\')[1] : "";
                         iGSParams.ImagingZ = cbctModel.IsocenterPosition != null ? cbctModel.IsocenterPosition.Split('\\')[2] : "";
                         iGSParams.Site = cbctModel.ExtendedSetupInterface.RealTimeImageProtocol.Site;

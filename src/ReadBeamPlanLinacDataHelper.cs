@@ -161,10 +161,10 @@ namespace TORVORO.OIS
                             {
                                 foreach (var deviceItem in beamLimitingDevicePositionSequence.SequenceItems)
                                 {
-                                    BeamLimitingDevicePositionSequence beam = new BeamLimitingDevicePositionSequence();
-                                    beam.RTBeamLimitingDeviceType = deviceItem.Dataset.GetElement(DicomTags.RTBeamLimitingDeviceType).GetValueString();
-                                    beam.LeafJawPositions = deviceItem.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();
-                                    angle.beamLimitingDevicePositionSequence.Add(beam);
+                                    BeamLimitingDevicePositionSequence device = new BeamLimitingDevicePositionSequence();
+                                    device.RTBeamLimitingDeviceType = deviceItem.Dataset.GetElement(DicomTags.RTBeamLimitingDeviceType).GetValueString();
+                                    device.LeafJawPositions = deviceItem.Dataset.GetElement(DicomTags.LeafJawPositions).GetValueString();
+                                    angle.beamLimitingDevicePositionSequence.Add(device);
                                 }
                             }
                             if (row.Contains(DicomTags.GantryRotationDirection))
@@ -227,8 +227,8 @@ namespace TORVORO.OIS
         {
             if (dcmDataset.Contains(DicomTags.ToleranceTableSequence))
             {
-                DcmItemSequence dcm = (DcmItemSequence)dcmDataset.GetItem(DicomTags.ToleranceTableSequence);
-                foreach (var row in dcm.SequenceItems)
+                DcmItemSequence toleranceTableSequence = (DcmItemSequence)dcmDataset.GetItem(DicomTags.ToleranceTableSequence);
+                foreach (var row in toleranceTableSequence.SequenceItems)
                 {
                     if (row.Dataset.GetElement(DicomTags.ToleranceTableNumber).GetValueString() == beamReferencedToleranceTableNumber)
                     {
@@ -262,8 +262,8 @@ namespace TORVORO.OIS
         {             
             if (dcmDataset.Contains(DicomTags.PatientSetupSequence))
             {
-                DcmItemSequence dcm = (DcmItemSequence)dcmDataset.GetItem(DicomTags.PatientSetupSequence);
-                foreach (var row in dcm.SequenceItems)
+                DcmItemSequence patientSetupSequence = (DcmItemSequence)dcmDataset.GetItem(DicomTags.PatientSetupSequence);
+                foreach (var row in patientSetupSequence.SequenceItems)
                 {                    
                     if (row.Dataset.GetElement(DicomTags.PatientSetupNumber).GetValueString() == patientnumber && DicomPrivateTag.IsExistPrivateTag(row.Dataset, 0x300B, 0x1080))
                     {
